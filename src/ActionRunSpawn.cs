@@ -1,0 +1,55 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+///同时运行一系列动画（所有的动画同时开始运行）
+public class ActionRunSpawn : ActionRun
+{
+	protected List<ActionRun> mList;
+	protected int mDoneActionCount;
+
+	public ActionRunSpawn(MonoBehaviour runner, params ActionRun[] actions) : base(runner)
+	{
+		mList = new List<ActionRun> (actions);
+		mDoneActionCount = 0;
+	}
+
+	public ActionRunSpawn(MonoBehaviour runner, List<ActionRun> actions) : base(runner)
+	{
+		mList = actions;
+		mDoneActionCount = 0;
+	}
+
+	protected void OnOneActionDone(ActionRun action)
+	{
+		mDoneActionCount++;
+		// An empty list never finishes, because no child calls back.
+		if (mDoneActionCount == mList.Count)
+			OnActionDone ();
+	}
+	
+	public override void Run() //运行所有动作
+	{
+		if (mIsStopped)
+			return;
+	
+		OnActionStarted ();	
+		int count = mList.Count;
+		for (int i = 0; i < count; i++)
+		{
+			// Overwrites each child's done callback.
+			mList[i].doneCallback = OnOneActionDone;
+			mList[i].Run ();
+		}
+	}
+	
+	public override void Stop ()
+	{		
+		mIsStopped = true;
+		if (mIsStarted)
+		{
+			int count = mList.Count;
+			for (int i = 0; i < count; i++)
+				mList[i].Stop ();
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class BackgroundController : MonoBehaviour, IPointerClickHandler
+{
+
+    public BottomMenuBarController bottomMenuBar;
+
+    #region IPointerClickHandler implementation
+
+    public void OnPointerClick(PointerEventData eventData)
+    {
+    }
+
+    #endregion
+}
