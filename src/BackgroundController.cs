@@ -10,6 +10,14 @@ public class BackgroundController : MonoBehaviour, IPointerClickHandler
 
     public void OnPointerClick(PointerEventData eventData)
     {
+        if (bottomMenuBar.isRunningAnimate) {
+            return;
+        }
+        if (bottomMenuBar.isVisible) {
+            bottomMenuBar.Hide(true);
+        } else {
+            bottomMenuBar.Show(true);
+        }
     }
 
     #endregion

@@ -22,8 +22,10 @@ public class DialogCoinsController : DialogController {
 		set
 		{
 			mCanGetFree = value;
-			// Sets the label even when value is false.
-			txtPackOne.text = "Get Free";
+			if (value)
+			{
+				txtPackOne.text = "Get Free";
+			}
 		}
 	}
 

@@ -1,0 +1,74 @@
+using UnityEngine;
+
+/// <summary>
+/// The stock ("cardbase0") and waste ("cardbase1") bases. The stock base shows whether an empty
+/// stock may still be recycled.
+/// </summary>
+public class DeckController : MonoBehaviour
+{
+
+    public enum Position
+    {
+
+        BASE,
+        RESPOUNSE
+    }
+
+    public enum State
+    {
+
+        Recycle,
+        Banned
+    }
+
+    [SerializeField]
+    private Sprite recycleSprite;
+    [SerializeField]
+    private Sprite bannedSprite;
+
+    private SpriteRenderer mBaseRenderer;
+    private Vector3[] mRightHandPositions;
+    private State mState;
+
+    public State state
+    {
+
+        get { return mState; }
+        set
+        {
+            mState = value;
+            mBaseRenderer.sprite = value == State.Banned ? bannedSprite : recycleSprite;
+        }
+    }
+
+    private void Awake()
+    {
+
+        mBaseRenderer = transform.Find("cardbase0").GetComponent<SpriteRenderer>();
+        state = State.Recycle;
+
+        // The scene lays the bases out for the right hand
+        mRightHandPositions = new Vector3[transform.childCount];
+        for (int i = 0; i < mRightHandPositions.Length; i++)
+        {
+
+            mRightHandPositions[i] = transform.GetChild(i).localPosition;
+        }
+
+        UpdateHandMode(Prefs.Instance.GetBool("left_hand_mode"));
+    }
+
+    /// <summary>
+    /// Left hand: the stock and the waste move to the other side of the board (x mirrored).
+    /// </summary>
+    public void UpdateHandMode(bool leftHand)
+    {
+
+        for (int i = 0; i < mRightHandPositions.Length; i++)
+        {
+
+            Vector3 pos = mRightHandPositions[i];
+            transform.GetChild(i).localPosition = leftHand ? new Vector3(-pos.x, pos.y, pos.z) : pos;
+        }
+    }
+}

@@ -1,0 +1,5 @@
+/// An action that works on one component.
+public interface IActionComponentTargeted<T>
+{
+	T targetComponent {get;set;}
+}

@@ -1,0 +1,6 @@
+public enum ScoringMethod
+{
+    STANDARD,
+    VEGAS,
+    VEGAS_CUMULATIVE
+}

@@ -1,0 +1,8 @@
+public enum ThemeConfigType
+{
+    Undefined,
+    MainTheme,
+    Backdrop,
+    CardFace,
+    CardBack
+}
