@@ -59,7 +59,9 @@ public class DeckController : MonoBehaviour
     }
 
     /// <summary>
-    /// Left hand: the stock and the waste move to the other side of the board (x mirrored).
+    /// Left hand: the stock and the waste move to the other side of the board (x mirrored). The
+    /// waste fans out to the right in both modes (GameView keeps its top card at the fan's right
+    /// end in left-hand mode), so its base also moves left by the fan's width to mirror the fan.
     /// </summary>
     public void UpdateHandMode(bool leftHand)
     {
@@ -68,7 +70,8 @@ public class DeckController : MonoBehaviour
         {
 
             Vector3 pos = mRightHandPositions[i];
-            transform.GetChild(i).localPosition = leftHand ? new Vector3(-pos.x, pos.y, pos.z) : pos;
+            float fanWidth = leftHand && i == (int)Position.RESPOUNSE ? 2 * GetComponentInParent<GameView>(true).deckHorzPadding : 0;
+            transform.GetChild(i).localPosition = leftHand ? new Vector3(-pos.x - fanWidth, pos.y, pos.z) : pos;
         }
     }
 }
