@@ -4,7 +4,7 @@ using UnityEngine;
 /// The stock ("cardbase0") and waste ("cardbase1") bases. The stock base shows whether an empty
 /// stock may still be recycled.
 /// </summary>
-public class DeckController : MonoBehaviour
+public class DeckController : MirroredBasesController
 {
 
     public enum Position
@@ -27,7 +27,6 @@ public class DeckController : MonoBehaviour
     private Sprite bannedSprite;
 
     private SpriteRenderer mBaseRenderer;
-    private Vector3[] mRightHandPositions;
     private State mState;
 
     public State state
@@ -41,37 +40,22 @@ public class DeckController : MonoBehaviour
         }
     }
 
-    private void Awake()
+    protected override void Awake()
     {
 
         mBaseRenderer = transform.Find("cardbase0").GetComponent<SpriteRenderer>();
         state = State.Recycle;
-
-        // The scene lays the bases out for the right hand
-        mRightHandPositions = new Vector3[transform.childCount];
-        for (int i = 0; i < mRightHandPositions.Length; i++)
-        {
-
-            mRightHandPositions[i] = transform.GetChild(i).localPosition;
-        }
-
-        UpdateHandMode(Prefs.Instance.GetBool("left_hand_mode"));
+        base.Awake();
     }
 
     /// <summary>
-    /// Left hand: the stock and the waste move to the other side of the board (x mirrored). The
-    /// waste fans out to the right in both modes (GameView keeps its top card at the fan's right
-    /// end in left-hand mode), so its base also moves left by the fan's width to mirror the fan.
+    /// Left hand: the stock and the waste move to the other side of the board. The waste fans out
+    /// to the right in both modes (GameView keeps its top card at the fan's right end in left-hand
+    /// mode), so its base also moves left by the fan's width to mirror the fan.
     /// </summary>
-    public void UpdateHandMode(bool leftHand)
+    protected override float GetLeftHandShift(int baseIndex)
     {
 
-        for (int i = 0; i < mRightHandPositions.Length; i++)
-        {
-
-            Vector3 pos = mRightHandPositions[i];
-            float fanWidth = leftHand && i == (int)Position.RESPOUNSE ? 2 * GetComponentInParent<GameView>(true).deckHorzPadding : 0;
-            transform.GetChild(i).localPosition = leftHand ? new Vector3(-pos.x - fanWidth, pos.y, pos.z) : pos;
-        }
+        return baseIndex == (int)Position.RESPOUNSE ? 2 * GetComponentInParent<GameView>(true).deckHorzPadding : 0;
     }
 }
