@@ -5,19 +5,14 @@ using UnityEngine;
 
 namespace DragonBones
 {
-    public enum AnimationFadeOutMode { None, SameLayer, SameGroup, SameLayerAndGroup, All, Single }
+    public enum AnimationFadeOutMode { SameLayerAndGroup = 3 }
 
-    public class AnimationState
-    {
-        public string name;
-        public int playTimes;
-    }
+    public class AnimationState { }
 
     public class Animation
     {
         public string lastAnimationName { get; private set; }
         public AnimationState lastAnimationState { get; private set; }
-        public bool isPlaying { get; private set; }
 
         public AnimationState FadeIn(string animationName, float fadeInTime = -1f, int playTimes = -1, int layer = 0,
             string group = null, AnimationFadeOutMode fadeOutMode = AnimationFadeOutMode.SameLayerAndGroup)
@@ -30,14 +25,8 @@ namespace DragonBones
             if (animationName == null) animationName = lastAnimationName;
             if (animationName == null) return null;
             lastAnimationName = animationName;
-            lastAnimationState = new AnimationState { name = animationName, playTimes = playTimes };
-            isPlaying = true;
+            lastAnimationState = new AnimationState();
             return lastAnimationState;
-        }
-
-        public void Stop(string animationName = null)
-        {
-            isPlaying = false;
         }
     }
 

@@ -19,8 +19,6 @@ public class BannerManager
 
     private readonly List<Action<AdManager.BelverioAdState, int>> mListeners = new List<Action<AdManager.BelverioAdState, int>>();
 
-    public bool IsShown { get; private set; }
-
     public static BannerManager GetInstance()
     {
         if (sInstance == null) sInstance = new BannerManager();
@@ -46,14 +44,12 @@ public class BannerManager
     public void InjectEvent(SourceEvent sourceEvent)
     {
         if (sourceEvent == SourceEvent.StartFirstFrame) {
-            IsShown = true;
             Notify(AdManager.BelverioAdState.Shown, BANNER_HEIGHT);
         }
     }
 
     public void CloseBanner()
     {
-        IsShown = false;
         Notify(AdManager.BelverioAdState.Finished, 0);
     }
 

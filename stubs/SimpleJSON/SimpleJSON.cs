@@ -51,19 +51,15 @@ namespace SimpleJSON
     public class JSONNode
     {
         public virtual JSONNode this[string key] { get { return new JSONLazy(); } set { } }
-        public virtual JSONNode this[int index] { get { return new JSONLazy(); } set { } }
-        public virtual string Value { get { return ""; } set { } }
+        public virtual JSONNode this[int index] { get { return new JSONLazy(); } }
+        public virtual string Value { get { return ""; } }
         public virtual int Count { get { return 0; } }
 
         public virtual void Add(string key, JSONNode item) { }
         public void Add(JSONNode item) { Add("", item); }
-        public virtual JSONNode Remove(string key) { return null; }
 
         /// <summary>True for a missing key and for a JSON null literal.</summary>
         internal virtual bool IsNullLike { get { return false; } }
-
-        /// <summary>Sets a number or true/false (written without quotes); leaves only.</summary>
-        internal virtual void SetLiteral(string literal) { }
 
         public JSONClass AsObject { get { return this as JSONClass; } }
         public JSONArray AsArray { get { return this as JSONArray; } }
@@ -76,13 +72,11 @@ namespace SimpleJSON
                 double d = AsDouble;
                 return d >= int.MinValue && d <= int.MaxValue ? (int)d : 0;
             }
-            set { SetLiteral(value.ToString(CultureInfo.InvariantCulture)); }
         }
 
         public float AsFloat
         {
             get { return (float)AsDouble; }
-            set { SetLiteral(value.ToString("R", CultureInfo.InvariantCulture)); }
         }
 
         public double AsDouble
@@ -91,7 +85,6 @@ namespace SimpleJSON
                 double d;
                 return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : 0.0;
             }
-            set { SetLiteral(value.ToString("R", CultureInfo.InvariantCulture)); }
         }
 
         public bool AsBool
@@ -101,7 +94,6 @@ namespace SimpleJSON
                 if (bool.TryParse(Value, out b)) return b;
                 return AsDouble != 0.0;
             }
-            set { SetLiteral(value ? "true" : "false"); }
         }
 
         /// <summary>JSON text.</summary>
@@ -138,8 +130,6 @@ namespace SimpleJSON
         public static implicit operator JSONNode(string s) { return s == null ? null : new JSONData(s); }
         public static implicit operator string(JSONNode d) { return d == null ? null : d.Value; }
         public static implicit operator JSONNode(int n) { return new JSONData(n); }
-        public static implicit operator JSONNode(float n) { return new JSONData(n); }
-        public static implicit operator JSONNode(double n) { return new JSONData(n); }
         public static implicit operator JSONNode(bool b) { return new JSONData(b); }
 
         public static bool operator ==(JSONNode a, object b)
@@ -181,10 +171,6 @@ namespace SimpleJSON
         public override JSONNode this[int index]
         {
             get { return index >= 0 && index < mItems.Count ? mItems.GetAt(index).Value : new JSONLazy(); }
-            set {
-                if (index >= 0 && index < mItems.Count) mItems.SetAt(index, value);
-                else Add("", value);
-            }
         }
 
         public override int Count { get { return mItems.Count; } }
@@ -194,14 +180,6 @@ namespace SimpleJSON
             if (string.IsNullOrEmpty(key)) key = Guid.NewGuid().ToString();
             mItems[key] = item;
         }
-
-        public override JSONNode Remove(string key)
-        {
-            JSONNode n;
-            return mItems.Remove(key, out n) ? n : null;
-        }
-
-        public bool ContainsKey(string key) { return mItems.ContainsKey(key); }
 
         public IEnumerator<KeyValuePair<string, JSONNode>> GetEnumerator() { return mItems.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
@@ -227,17 +205,13 @@ namespace SimpleJSON
         }
     }
 
-    public class JSONArray : JSONNode, IEnumerable<JSONNode>
+    public class JSONArray : JSONNode
     {
         private readonly List<JSONNode> mItems = new List<JSONNode>();
 
         public override JSONNode this[int index]
         {
             get { return index >= 0 && index < mItems.Count ? mItems[index] : new JSONLazy(); }
-            set {
-                if (index >= 0 && index < mItems.Count) mItems[index] = value;
-                else mItems.Add(value);
-            }
         }
 
         public override JSONNode this[string key] { get { return new JSONLazy(); } set { mItems.Add(value); } }
@@ -245,9 +219,6 @@ namespace SimpleJSON
         public override int Count { get { return mItems.Count; } }
 
         public override void Add(string key, JSONNode item) { mItems.Add(item); }
-
-        public IEnumerator<JSONNode> GetEnumerator() { return mItems.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
         internal override void WriteTo(StringBuilder sb)
         {
@@ -269,8 +240,6 @@ namespace SimpleJSON
 
         public JSONData(string value) : this(value, true) { }
         public JSONData(int value) : this(value.ToString(CultureInfo.InvariantCulture), false) { }
-        public JSONData(float value) : this(value.ToString("R", CultureInfo.InvariantCulture), false) { }
-        public JSONData(double value) : this(value.ToString("R", CultureInfo.InvariantCulture), false) { }
         public JSONData(bool value) : this(value ? "true" : "false", false) { }
 
         internal JSONData(string value, bool isString)
@@ -291,18 +260,6 @@ namespace SimpleJSON
         public override string Value
         {
             get { return mValue; }
-            set {
-                mValue = value ?? "";
-                mIsString = true;
-                mIsNull = false;
-            }
-        }
-
-        internal override void SetLiteral(string literal)
-        {
-            mValue = literal;
-            mIsString = false;
-            mIsNull = false;
         }
 
         internal override void WriteTo(StringBuilder sb)

@@ -1,12 +1,10 @@
 // Stand-in for the Unity engine's Java bridge (AndroidJavaObject, AndroidJavaClass); not the real engine.
 // Every call goes to the host stand-in, HostStandIn, instead of a Java VM.
-using System;
 using System.Globalization;
-using System.Reflection;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         /// <summary>Stand-in only: the Java class this object stands for.</summary>
         public string javaClassName;
@@ -18,25 +16,9 @@ namespace UnityEngine
             javaClassName = className;
         }
 
-        public void Call(string methodName, params object[] args)
-        {
-            HostStandIn.Call(this, methodName, args);
-        }
-
         public T Call<T>(string methodName, params object[] args)
         {
             return Convert<T>(HostStandIn.Call(this, methodName, args));
-        }
-
-        /// <summary>Stand-in: reads a public field or property of that name on <see cref="payload"/>.</summary>
-        public T Get<T>(string fieldName)
-        {
-            if (payload == null) return default(T);
-            Type type = payload.GetType();
-            FieldInfo field = type.GetField(fieldName);
-            if (field != null) return Convert<T>(field.GetValue(payload));
-            PropertyInfo property = type.GetProperty(fieldName);
-            return property != null ? Convert<T>(property.GetValue(payload)) : default(T);
         }
 
         public T GetStatic<T>(string fieldName)
@@ -48,13 +30,6 @@ namespace UnityEngine
         {
             HostStandIn.CallStatic(javaClassName, methodName, args);
         }
-
-        public T CallStatic<T>(string methodName, params object[] args)
-        {
-            return Convert<T>(HostStandIn.CallStatic(javaClassName, methodName, args));
-        }
-
-        public void Dispose() { }
 
         private static T Convert<T>(object value)
         {

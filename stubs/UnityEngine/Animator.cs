@@ -8,15 +8,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public int shortNameHash;
-        public int fullPathHash;
-        public float normalizedTime;
-        public float length;
-
-        public bool IsName(string name)
-        {
-            int hash = Animator.StringToHash(name);
-            return hash == shortNameHash || hash == fullPathHash;
-        }
     }
 
     public class Animator : Behaviour
@@ -47,7 +38,6 @@ namespace UnityEngine
         public string currentStateName { get { return mCurrent; } }
 
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
@@ -58,29 +48,9 @@ namespace UnityEngine
             else if (!same) mTime = 0;
         }
 
-        public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
-        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
-
-        public void Play(int stateNameHash, int layer, float normalizedTime)
-        {
-            string name = StringToHash(IdleState) == stateNameHash ? IdleState : null;
-            foreach (string key in mStates.Keys)
-                if (StringToHash(key) == stateNameHash) name = key;
-            if (name != null) { Play(name, layer, normalizedTime); return; }
-            mCurrent = "";   // a state that was never added: current, no length, never ends
-            mCurrentHash = stateNameHash;
-            mTime = 0;
-        }
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            float length = Length(mCurrent);
-            return new AnimatorStateInfo {
-                shortNameHash = mCurrentHash,
-                fullPathHash = StringToHash("Base Layer." + mCurrent),
-                normalizedTime = length > 0 ? mTime / length : 0,
-                length = length
-            };
+            return new AnimatorStateInfo { shortNameHash = mCurrentHash };
         }
 
         /// <summary>FNV-1a of the name: equal names give equal hashes.</summary>

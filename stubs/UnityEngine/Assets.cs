@@ -36,19 +36,9 @@ namespace UnityEngine
             return mNames.Exists(n => Key(n) == Key(assetName));
         }
 
-        public string[] GetAllAssetNames()
-        {
-            return mNames.ConvertAll(Key).ToArray();
-        }
-
         public T LoadAsset<T>(string assetName) where T : Object
         {
             return LoadAsset(assetName, typeof(T)) as T;
-        }
-
-        public Object LoadAsset(string assetName)
-        {
-            return LoadAsset(assetName, typeof(Object));
         }
 
         /// <summary>A blank object of <paramref name="type"/> when the bundle lists the name, else null.

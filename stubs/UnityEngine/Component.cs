@@ -14,22 +14,10 @@ namespace UnityEngine
 
         public GameObject gameObject => mGameObject;
         public Transform transform => mGameObject.transform;
-        public string tag { get => mGameObject.tag; set => mGameObject.tag = value; }
-        public bool CompareTag(string t) => mGameObject.tag == t;
 
         public T GetComponent<T>() => mGameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => mGameObject.GetComponent(type);
         public Component GetComponent(string type) => mGameObject.GetComponent(type);
-        public T[] GetComponents<T>() => mGameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => mGameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => mGameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => mGameObject.GetComponentInParent<T>(includeInactive);
-
-        public void SendMessage(string methodName) => mGameObject.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => mGameObject.SendMessage(methodName, value);
-        public void SendMessage(string methodName, SendMessageOptions options) => mGameObject.SendMessage(methodName, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) =>
-            mGameObject.SendMessage(methodName, value, options);
 
         /// <summary>Stand-in hook: called once a frame (after LateUpdate) on every component of an active object
         /// (behaviours only when enabled).</summary>
@@ -66,11 +54,7 @@ namespace UnityEngine
 
         public Behaviour() { }
 
-        public bool enabled
-        {
-            get => mEnabled;
-            set { if (mEnabled != value) { mEnabled = value; RefreshEnabled(); } }
-        }
+        public bool enabled => mEnabled;
         public bool isActiveAndEnabled => mEnabled && mGameObject.IsLive;
 
         internal void RefreshEnabled() => SetEnableCalled(mEnabled && !mDestroyed && mGameObject.IsLive);
@@ -107,13 +91,7 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) { if (routine != null && routine.mOwner == this) routine.mDone = true; }
-        public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
         public void StopAllCoroutines() => Coroutines.StopAll(this);
-
-        /// <summary>Calls the method after <paramref name="time"/> seconds of simulated time.</summary>
-        public void Invoke(string methodName, float time) => Coroutines.AddInvoke(this, methodName, time);
-        public void CancelInvoke() => Coroutines.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => Coroutines.CancelInvoke(this, methodName);
     }
 
     /// <summary>Finds and calls message methods by reflection: private or public, inherited, the most derived one.</summary>

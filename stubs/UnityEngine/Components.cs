@@ -34,23 +34,8 @@ namespace UnityEngine
     {
         private float mDuration = 1f;
         private MinMaxCurve mStartLifetime = 1f;
-        private float mTime;
-        private bool mPlaying;
 
-        public bool loop;
-        public bool isPlaying { get { return mPlaying; } }
         public MainModule main { get { return new MainModule(this); } }
-
-        public void Play() { mPlaying = true; mTime = 0; }
-        public void Stop() { mPlaying = false; }
-
-        /// <summary>A system that does not loop stops when its duration and particle lifetime are over.</summary>
-        internal override void OnEngineFrame()
-        {
-            if (!mPlaying || loop) return;
-            mTime += Time.deltaTime;
-            if (mTime >= mDuration + mStartLifetime.constantMax) mPlaying = false;
-        }
 
         public struct MainModule
         {
@@ -60,47 +45,31 @@ namespace UnityEngine
 
             public float duration { get { return mSystem.mDuration; } set { mSystem.mDuration = value; } }
             public MinMaxCurve startLifetime { get { return mSystem.mStartLifetime; } set { mSystem.mStartLifetime = value; } }
-            public bool loop { get { return mSystem.loop; } set { mSystem.loop = value; } }
         }
 
         public struct MinMaxCurve
         {
-            public float constantMin;
             public float constantMax;
 
-            public MinMaxCurve(float constant) { constantMin = constant; constantMax = constant; }
-
-            public float constant { get { return constantMax; } set { constantMin = value; constantMax = value; } }
+            public MinMaxCurve(float constant) { constantMax = constant; }
 
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public class Canvas : Behaviour
     {
         public float referencePixelsPerUnit = 100f;
         public float scaleFactor = 1f;
-        public RenderMode renderMode;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
-        public bool overrideSorting;
-        public Camera worldCamera;
     }
 
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
-        public bool ignoreParentGroups;
     }
 
     public class AudioClip : Object
     {
-        public float length;
-
         public AudioClip() { }
     }
 
@@ -108,22 +77,8 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1f;
-        public bool mute;
-        private float mTime;
-        public bool isPlaying { get; private set; }
 
-        public void Play() { isPlaying = clip != null; mTime = 0; }
-        public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
-
-        /// <summary>A clip that does not loop stops when its length has passed.</summary>
-        internal override void OnEngineFrame()
-        {
-            if (!isPlaying || loop) return;
-            mTime += Time.deltaTime;
-            if (clip == null || mTime >= clip.length) isPlaying = false;
-        }
+        public void Play() { }
+        public void Stop() { }
     }
 }

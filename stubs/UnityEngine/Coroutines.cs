@@ -13,28 +13,16 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { mSeconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone => true;
-        public float progress => 1f;
-    }
-
     /// <summary>Yielding one waits until keepWaiting is false (checked once a frame after Update).</summary>
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
     }
 
     /// <summary>A running coroutine; yielding it waits until it finishes.</summary>
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour mOwner;
-        internal IEnumerator mRoutine;
         /// <summary>Nested IEnumerators yielded by the routine run inside it, innermost on top.</summary>
         internal readonly Stack<IEnumerator> mStack = new Stack<IEnumerator>();
         internal bool mDone;
@@ -45,26 +33,18 @@ namespace UnityEngine
         internal Coroutine() { }
     }
 
-    /// <summary>The coroutine and Invoke scheduler, driven by EngineLoop.</summary>
+    /// <summary>The coroutine scheduler, driven by EngineLoop.</summary>
     internal static class Coroutines
     {
         private static readonly List<Coroutine> sAll = new List<Coroutine>();
-        private static readonly List<(MonoBehaviour owner, string method, double time)> sInvokes =
-            new List<(MonoBehaviour, string, double)>();
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { mOwner = owner, mRoutine = routine };
+            var c = new Coroutine { mOwner = owner };
             c.mStack.Push(routine);
             sAll.Add(c);
             Step(c);
             return c;
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine c in sAll)
-                if (c.mOwner == owner && c.mRoutine == routine) c.mDone = true;
         }
 
         internal static void StopAll(MonoBehaviour owner)
@@ -73,7 +53,7 @@ namespace UnityEngine
                 if ((object)c.mOwner == owner) c.mDone = true;
         }
 
-        internal static void Clear() { sAll.Clear(); sInvokes.Clear(); }
+        internal static void Clear() { sAll.Clear(); }
 
         /// <summary>Runs the coroutine until its next wait (or its end).</summary>
         private static void Step(Coroutine c)
@@ -99,7 +79,7 @@ namespace UnityEngine
         private static bool Wait(Coroutine c, object y)
         {
             c.mWait = y;
-            c.mReadyFrame = Time.frameCount + (y is WaitForEndOfFrame && EngineLoop.sInFrame ? 0 : 1);
+            c.mReadyFrame = Time.frameCount + 1;
             c.mReadyTime = y is WaitForSeconds w ? Time.sTime + w.mSeconds : 0;
             switch (y)
             {
@@ -124,7 +104,7 @@ namespace UnityEngine
                 if (!w.mDone) Step(w);
         }
 
-        /// <summary>After Update: resumes coroutines whose wait is over, then due Invokes.</summary>
+        /// <summary>After Update: resumes coroutines whose wait is over.</summary>
         internal static void Tick()
         {
             foreach (Coroutine c in sAll.ToArray())
@@ -133,33 +113,13 @@ namespace UnityEngine
                 bool ready;
                 switch (c.mWait)
                 {
-                    case WaitForEndOfFrame _: case Coroutine _: ready = false; break;
+                    case Coroutine _: ready = false; break;
                     case CustomYieldInstruction custom: ready = !custom.keepWaiting; break;
                     default: ready = Time.frameCount >= c.mReadyFrame && Time.sTime >= c.mReadyTime; break;
                 }
                 if (ready) Step(c);
             }
             sAll.RemoveAll(c => c.mDone);
-
-            foreach (var inv in sInvokes.ToArray())
-            {
-                if (inv.time > Time.sTime || !sInvokes.Remove(inv)) continue;
-                if (Object.IsAlive(inv.owner)) Messages.Call(inv.owner, inv.method);
-            }
         }
-
-        /// <summary>At the end of the frame: resumes coroutines waiting for WaitForEndOfFrame.</summary>
-        internal static void TickEndOfFrame()
-        {
-            foreach (Coroutine c in sAll.ToArray())
-                if (!c.mDone && c.mWait is WaitForEndOfFrame && Time.frameCount >= c.mReadyFrame) Step(c);
-            sAll.RemoveAll(c => c.mDone);
-        }
-
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time) =>
-            sInvokes.Add((owner, method, Time.sTime + time));
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method) =>
-            sInvokes.RemoveAll(i => (object)i.owner == owner && (method == null || i.method == method));
     }
 }

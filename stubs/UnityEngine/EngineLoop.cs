@@ -10,10 +10,7 @@ namespace UnityEngine
     {
         internal static double sTime;
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime => deltaTime;
         public static float time => (float)sTime;
-        public static double timeAsDouble => sTime;
-        public static float unscaledTime => (float)sTime;
         public static float realtimeSinceStartup => (float)sTime;
         public static int frameCount { get; internal set; }
     }
@@ -24,7 +21,6 @@ namespace UnityEngine
         /// <summary>Scene objects (not assets), in creation order.</summary>
         internal static readonly List<GameObject> sObjects = new List<GameObject>();
         internal static readonly List<KeyValuePair<Object, double>> sDelayedDestroys = new List<KeyValuePair<Object, double>>();
-        internal static bool sInFrame;
         private static string sDataRoot;
 
         /// <summary>Folder of persistentDataPath, temporaryCachePath and playerprefs.json; default env
@@ -44,34 +40,28 @@ namespace UnityEngine
         }
 
         /// <summary>One frame: time advances by deltaTime; due delayed Destroys; pending Starts; Updates;
-        /// coroutines and Invokes; LateUpdates; OnEngineFrame of active components; end-of-frame coroutines.</summary>
+        /// coroutines; LateUpdates; OnEngineFrame of active components.</summary>
         public static void RunFrame(float deltaTime)
         {
-            sInFrame = true;
-            try
+            Time.deltaTime = deltaTime;
+            Time.sTime += deltaTime;
+            Time.frameCount++;
+
+            foreach (var d in sDelayedDestroys.ToArray())
+                if (d.Value <= Time.sTime && sDelayedDestroys.Remove(d)) Object.Destroy(d.Key);
+
+            GameObject[] objs = sObjects.ToArray();
+            ForEachBehaviour(objs, m => m.mEnableCalled && !m.mStarted, m =>
             {
-                Time.deltaTime = deltaTime;
-                Time.sTime += deltaTime;
-                Time.frameCount++;
-
-                foreach (var d in sDelayedDestroys.ToArray())
-                    if (d.Value <= Time.sTime && sDelayedDestroys.Remove(d)) Object.Destroy(d.Key);
-
-                GameObject[] objs = sObjects.ToArray();
-                ForEachBehaviour(objs, m => m.mEnableCalled && !m.mStarted, m =>
-                {
-                    m.mStarted = true;
-                    if (Messages.Call(m, "Start") is IEnumerator routine) m.StartCoroutine(routine);
-                });
-                ForEachBehaviour(objs, m => m.mEnableCalled && m.mStarted, m => Messages.Call(m, "Update"));
-                Coroutines.Tick();
-                ForEachBehaviour(objs, m => m.mEnableCalled && m.mStarted, m => Messages.Call(m, "LateUpdate"));
-                foreach (GameObject go in objs)
-                    foreach (Component c in go.mComponents.ToArray())
-                        if (go.IsLive && !c.mDestroyed && !(c is Behaviour b && !b.enabled)) c.OnEngineFrame();
-                Coroutines.TickEndOfFrame();
-            }
-            finally { sInFrame = false; }
+                m.mStarted = true;
+                if (Messages.Call(m, "Start") is IEnumerator routine) m.StartCoroutine(routine);
+            });
+            ForEachBehaviour(objs, m => m.mEnableCalled && m.mStarted, m => Messages.Call(m, "Update"));
+            Coroutines.Tick();
+            ForEachBehaviour(objs, m => m.mEnableCalled && m.mStarted, m => Messages.Call(m, "LateUpdate"));
+            foreach (GameObject go in objs)
+                foreach (Component c in go.mComponents.ToArray())
+                    if (go.IsLive && !c.mDestroyed && !(c is Behaviour b && !b.enabled)) c.OnEngineFrame();
         }
 
         private static void ForEachBehaviour(GameObject[] objs, Func<MonoBehaviour, bool> when, Action<MonoBehaviour> action)

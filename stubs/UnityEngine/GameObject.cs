@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+    public enum SendMessageOptions { RequireReceiver = 0 }
 
     public sealed class GameObject : Object
     {
@@ -39,7 +39,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)mComponents[0];
-        public GameObject gameObject => this;
         public bool activeSelf => mActiveSelf;
         public bool activeInHierarchy
         {
@@ -148,9 +147,6 @@ namespace UnityEngine
                 if (type == typeof(RectTransform) && !(transform is RectTransform)) transform.ReplaceWith(new RectTransform());
                 return transform;
             }
-            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
             var c = (Component)Activator.CreateInstance(type, true);
             c.mGameObject = this;
             mComponents.Add(c);
@@ -180,42 +176,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (Component c in mComponents)
-                if (c is T t && !c.mDestroyed) list.Add(t);
-            return list.ToArray();
-        }
-
-        /// <summary>Depth first, this object included; only active objects unless includeInactive.</summary>
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            if (!includeInactive && !activeInHierarchy) return default(T);
-            T c = GetComponent<T>();
-            if (c != null) return c;
-            foreach (Transform ch in transform.mChildren)
-            {
-                c = ch.gameObject.GetComponentInChildren<T>(includeInactive);
-                if (c != null) return c;
-            }
-            return default(T);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            CollectInChildren(list, includeInactive);
-            return list.ToArray();
-        }
-
-        private void CollectInChildren<T>(List<T> list, bool includeInactive)
-        {
-            if (!includeInactive && !activeInHierarchy) return;
-            list.AddRange(GetComponents<T>());
-            foreach (Transform ch in transform.mChildren) ch.gameObject.CollectInChildren(list, includeInactive);
-        }
-
         /// <summary>This object, then its parents; only active objects unless includeInactive.</summary>
         public T GetComponentInParent<T>(bool includeInactive = false)
         {
@@ -232,7 +192,6 @@ namespace UnityEngine
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
         /// <summary>Calls the method (public or private) on every component; not sent to inactive objects.</summary>
         public void SendMessage(string methodName, object value, SendMessageOptions options)

@@ -23,8 +23,6 @@ namespace UnityEngine
             set { if (this is Component c && (object)c.mGameObject != null) c.mGameObject.mName = value; else mName = value; }
         }
 
-        public int GetInstanceID() => mInstanceId;
-
         internal static bool IsAlive(Object o) => (object)o != null && !o.mDestroyed;
 
         /// <summary>A destroyed object compares equal to null, as in the engine.</summary>
@@ -48,8 +46,6 @@ namespace UnityEngine
             if (t <= 0f) Destroy(obj);
             else if (IsAlive(obj)) EngineLoop.sDelayedDestroys.Add(new KeyValuePair<Object, double>(obj, Time.sTime + t));
         }
-        public static void DestroyImmediate(Object obj) => Destroy(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Destroy(obj);
         public static void DontDestroyOnLoad(Object target) { }
 
         internal virtual void DestroyNow() { mDestroyed = true; }
@@ -57,21 +53,11 @@ namespace UnityEngine
         // ---- Instantiate ----
 
         public static Object Instantiate(Object original) => Clone(original, null, false, null);
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) =>
-            Clone(original, parent, instantiateInWorldSpace, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
             Clone(original, null, true, new KeyValuePair<Vector3, Quaternion>(position, rotation));
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) =>
-            Clone(original, parent, true, new KeyValuePair<Vector3, Quaternion>(position, rotation));
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            (T)Instantiate((Object)original, parent, worldPositionStays);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Instantiate((Object)original, position, rotation, parent);
 
         /// <summary>A shallow copy with a fresh id, not destroyed.</summary>
         internal Object CloneRaw()

@@ -41,13 +41,9 @@ namespace UnityEngine
         private static void Remove(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); }
 
         public static int GetInt(string key, int defaultValue = 0) => S.ints.TryGetValue(key, out int v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => S.floats.TryGetValue(key, out float v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out string v) ? v : defaultValue;
         public static void SetInt(string key, int value) { Remove(key); S.ints[key] = value; }
-        public static void SetFloat(string key, float value) { Remove(key); S.floats[key] = value; }
         public static void SetString(string key, string value) { Remove(key); S.strings[key] = value; }
-        public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
-        public static void DeleteKey(string key) => Remove(key);
         public static void DeleteAll() { sStore = new Store(); sPath = FilePath; }
 
         public static void Save()

@@ -4,13 +4,11 @@ using System;
 
 namespace UnityEngine
 {
-    public enum SpriteDrawMode { Simple, Sliced, Tiled }
+    public enum SpriteDrawMode { Sliced = 1 }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public string sortingLayerName = "Default";
-        public int sortingOrder;
 
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
@@ -20,7 +18,6 @@ namespace UnityEngine
         public Sprite sprite;
         public Color color = Color.white;
         public bool flipX;
-        public bool flipY;
         public Vector2 size = new Vector2(1, 1);
         public SpriteDrawMode drawMode;
 
@@ -34,21 +31,13 @@ namespace UnityEngine
         }
     }
 
-    public class Texture : Object
-    {
-        public int width;
-        public int height;
-    }
+    public class Texture : Object { }
 
     public class Texture2D : Texture
     {
         public Texture2D() { }
 
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
+        public Texture2D(int width, int height) { }
 
         /// <summary>Accepts any bytes; the texture stays blank.</summary>
         public bool LoadImage(byte[] data) { return true; }
@@ -56,15 +45,11 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture;
-        public Rect rect;
-        public Vector2 pivot;
-
         public Sprite() { }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot };
+            return new Sprite();
         }
     }
 

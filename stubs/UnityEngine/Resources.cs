@@ -12,12 +12,10 @@ namespace UnityEngine
         private string mText;
         private byte[] mBytes;
 
-        public TextAsset() : this(string.Empty) { }
         public TextAsset(string text) { mText = text; }
         internal TextAsset(byte[] bytes) { mBytes = bytes; }
 
         public string text => mText ?? (mText = new UTF8Encoding(false).GetString(mBytes).TrimStart('\uFEFF'));
-        public byte[] bytes => mBytes ?? (mBytes = Encoding.UTF8.GetBytes(mText));
         public override string ToString() => text;
     }
 
@@ -43,7 +41,6 @@ namespace UnityEngine
         }
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-        public static Object Load(string path) => Load(path, typeof(Object));
 
         /// <summary>A registered prefab (or its component); a TextAsset from the resources folder; a blank
         /// placeholder of other asset types (Sprite, Texture2D, AudioClip...) named after the path; else null.</summary>
@@ -73,6 +70,5 @@ namespace UnityEngine
         }
 
         public static void UnloadAsset(Object assetToUnload) { }
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
     }
 }

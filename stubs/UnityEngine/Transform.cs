@@ -1,14 +1,10 @@
 // Stand-in for the Unity engine's Transform and RectTransform; not the real engine.
-using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World = 0, Self = 1 }
-
     /// <summary>Local position, rotation and scale; world values composed through the parent chain.</summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 mLocalPosition;
         internal Quaternion mLocalRotation = Quaternion.identity;
@@ -23,7 +19,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => mLocalPosition; set => mLocalPosition = value; }
         public Quaternion localRotation { get => mLocalRotation; set => mLocalRotation = value.Safe; }
         public Vector3 localScale { get => mLocalScale; set => mLocalScale = value; }
-        public Vector3 localEulerAngles { get => mLocalRotation.eulerAngles; set => mLocalRotation = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -35,20 +30,14 @@ namespace UnityEngine
             get => (object)mParent == null ? mLocalRotation : mParent.rotation * mLocalRotation;
             set => mLocalRotation = (object)mParent == null ? value.Safe : Quaternion.Inverse(mParent.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         /// <summary>The product of the scales up the chain (approximate under rotation, as in the engine).</summary>
         public Vector3 lossyScale => (object)mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale);
-
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 q = mLocalPosition + mLocalRotation * Vector3.Scale(mLocalScale, p);
             return (object)mParent == null ? q : mParent.TransformPoint(q);
         }
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -56,16 +45,8 @@ namespace UnityEngine
             Vector3 d = Quaternion.Inverse(mLocalRotation) * (p - mLocalPosition);
             return new Vector3(Div(d.x, mLocalScale.x), Div(d.y, mLocalScale.y), Div(d.z, mLocalScale.z));
         }
-        public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         private static float Div(float a, float b) => b == 0f ? 0f : a / b;
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
 
         // ---- Hierarchy ----
 
@@ -110,14 +91,8 @@ namespace UnityEngine
             mDestroyed = true;
         }
 
-        public Transform root { get { Transform t = this; while ((object)t.mParent != null) t = t.mParent; return t; } }
         public int childCount => mChildren.Count;
         public Transform GetChild(int index) => mChildren[index];
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; (object)t != null; t = t.mParent) if (t == p) return true;
-            return false;
-        }
 
         /// <summary>A direct child by name (inactive ones too), or a path "a/b" of names.</summary>
         public Transform Find(string n)
@@ -133,19 +108,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public int GetSiblingIndex() => (object)mParent == null ? 0 : mParent.mChildren.IndexOf(this);
-        public void SetSiblingIndex(int index)
-        {
-            if ((object)mParent == null) return;
-            List<Transform> list = mParent.mChildren;
-            list.Remove(this);
-            list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
-        }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public IEnumerator GetEnumerator() => mChildren.ToArray().GetEnumerator();
     }
 
     /// <summary>Rect values are plain holders; rect is sizeDelta centred on the pivot.</summary>
@@ -154,12 +116,9 @@ namespace UnityEngine
         internal RectTransform() { }
 
         public Vector2 sizeDelta { get; set; }
-        public Vector2 anchoredPosition { get; set; }
         public Vector2 offsetMin { get; set; }
         public Vector2 offsetMax { get; set; }
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot { get; } = new Vector2(0.5f, 0.5f);
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's WWW downloader; not the real engine. It really reads file:// urls
 // from disk and http:// / https:// urls over the network, on a background task.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -10,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private static readonly HttpClient sClient = new HttpClient();
 
@@ -18,15 +17,12 @@ namespace UnityEngine
         private volatile bool mDone;
         private volatile string mError;
         private volatile byte[] mBytes;
-        private volatile Dictionary<string, string> mHeaders = new Dictionary<string, string>();
 
-        public string url { get; private set; }
         public bool isDone { get { return mDone; } }
         public float progress { get { return mDone ? 1f : 0f; } }
         /// <summary>Null when the read succeeded (or is not done yet).</summary>
         public string error { get { return mDone ? mError : null; } }
         public byte[] bytes { get { return mDone ? mBytes ?? new byte[0] : null; } }
-        public Dictionary<string, string> responseHeaders { get { return mDone ? mHeaders : new Dictionary<string, string>(); } }
         public override bool keepWaiting { get { return !mDone; } }
 
         public string text
@@ -54,7 +50,6 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             Task.Run(() => Fetch(url));
         }
 
@@ -68,12 +63,7 @@ namespace UnityEngine
                 } else if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase)
                         || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)) {
                     using (HttpResponseMessage response = await sClient.GetAsync(url, mCancel.Token)) {
-                        var headers = new Dictionary<string, string>();
-                        foreach (var h in response.Headers) headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                        foreach (var h in response.Content.Headers) headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
                         string status = (int)response.StatusCode + " " + response.ReasonPhrase;
-                        headers["STATUS"] = "HTTP/" + response.Version + " " + status;
-                        mHeaders = headers;
                         mBytes = await response.Content.ReadAsByteArrayAsync();
                         if (!response.IsSuccessStatusCode) mError = status;
                     }
@@ -84,11 +74,6 @@ namespace UnityEngine
                 mError = e.Message;
             }
             mDone = true;
-        }
-
-        public void Dispose()
-        {
-            mCancel.Cancel();
         }
     }
 }

@@ -4,20 +4,11 @@ using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
-namespace UnityEngine
-{
-    public enum TextAnchor
-    {
-        UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
-    }
-}
-
 namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
 
         /// <summary>The object's RectTransform (made one on first use if it has a plain Transform).</summary>
         public RectTransform rectTransform
@@ -28,46 +19,25 @@ namespace UnityEngine.UI
                 return rt != null ? rt : gameObject.AddComponent<RectTransform>();
             }
         }
-
-        public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        public bool maskable = true;
-    }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Text : MaskableGraphic
     {
         public string text = string.Empty;
-        public int fontSize = 14;
-        public TextAnchor alignment;
     }
 
-    public class Image : MaskableGraphic
-    {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
-        private float mFillAmount = 1f;
-
-        public Sprite sprite;
-        public Type type;
-        public bool preserveAspect;
-        public float fillAmount { get { return mFillAmount; } set { mFillAmount = Mathf.Clamp01(value); } }
-    }
+    public class Image : MaskableGraphic { }
 
     public class RawImage : MaskableGraphic
     {
         public Texture texture;
-        public Rect uvRect = new Rect(0, 0, 1, 1);
     }
 
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
-
-        public bool IsInteractable() { return interactable; }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -76,7 +46,7 @@ namespace UnityEngine.UI
 
         private ButtonClickedEvent mOnClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get { return mOnClick; } set { mOnClick = value; } }
+        public ButtonClickedEvent onClick { get { return mOnClick; } }
 
         /// <summary>A clone made by Instantiate starts without the listeners added at run time.</summary>
         internal override void ResetEngineState()
@@ -93,8 +63,5 @@ namespace UnityEngine.UI
         }
     }
 
-    public class GraphicRaycaster : UIBehaviour
-    {
-        public bool ignoreReversedGraphics = true;
-    }
+    public class GraphicRaycaster : UIBehaviour { }
 }
