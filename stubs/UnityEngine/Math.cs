@@ -84,11 +84,11 @@ namespace UnityEngine
         public override string ToString() => "Center: " + mCenter + ", Extents: " + mExtents;
     }
 
-    /// <summary>Xorshift128 generator, seeded like the engine's; deterministic (seed 0 at start and on EngineLoop.Reset).</summary>
+    /// <summary>Xorshift128 generator, seeded like the engine's: from the clock at process start, with 0 on EngineLoop.Reset.</summary>
     public static class Random
     {
         private static uint s0, s1, s2, s3;
-        static Random() { InitState(0); }
+        static Random() { InitState(Environment.TickCount); }
 
         public static void InitState(int seed)
         {
