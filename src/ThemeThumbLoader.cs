@@ -33,12 +33,11 @@ public class ThemeThumbLoader : Observable
 	}
 
 	/// <summary>
-	/// The file name is string.GetHashCode of the URL, so the download and the lookup must run in
-	/// the same runtime for the names to match.
+	/// The file name is the MD5 of the URL, so it is the same in every process.
 	/// </summary>
 	public static string GetCacheFullPath(string url)
 	{
-		string hashString = url.GetHashCode() + string.Empty;
+		string hashString = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(url)));
 		return Path.Combine(Application.temporaryCachePath, hashString);
 	}
 
@@ -114,7 +113,7 @@ public class ThemeThumbLoader : Observable
 		{
 			return true;
 		}
-		string cachePath = Path.Combine(Application.temporaryCachePath, bean.thumbUrl.GetHashCode() + string.Empty);
+		string cachePath = GetCacheFullPath(bean.thumbUrl);
 		string bundlePath = ThemePathUtils.GetBundlePath(bean.id + string.Empty);
 		if (File.Exists(bundlePath))
 		{

@@ -280,10 +280,10 @@ public class StoreThumbTests
         Assert.Same(AssetBundleUtils.LoadFromLocalFile(path).LoadAsset<Texture2D>("Themes/3000021/CardBack/Thumb/thumb.png"), got.Single().Item1);
         Assert.False(got.Single().Item2);
 
-        // Cache: a file at the thumb URL's cache path; nothing at all: no callback.
+        // Cache: a file an earlier launch left under the URL's MD5; nothing at all: no callback.
         ThemeBean cached = ThemeParser.GetBean("3000022");
         cached.thumbUrl = "http://127.0.0.1:1/cached.png";
-        File.WriteAllBytes(ThemeThumbLoader.GetCacheFullPath(cached.thumbUrl), new byte[] { 1 });
+        File.WriteAllBytes(Path.Combine(Application.temporaryCachePath, "BBAD54D6DB329FCE22D5EE6D84165B50"), new byte[] { 1 });
         ThemeBean missing = ThemeParser.GetBean("3000023");
         missing.thumbUrl = "http://127.0.0.1:1/missing.png";
         got.Clear();
