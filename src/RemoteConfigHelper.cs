@@ -214,7 +214,6 @@ public class RemoteConfigHelper : MonoBehaviour
             byte[] data = www.bytes;
             if (string.IsNullOrEmpty(www.error)) {
                 Debug.Log("finish Download file:" + urls[i]);
-                var filesArray = rets.ToArray();
                 var filesCount = fileNames.Length;
 
                 // Async write file
@@ -223,7 +222,7 @@ public class RemoteConfigHelper : MonoBehaviour
                         counter++;
                         Debug.Log("counter = " + counter + " files count = " + filesCount);
                         if (counter == filesCount) {
-                            onFinish(filesArray);
+                            onFinish(rets.ToArray());
                         }
                     });
                 });

@@ -1,6 +1,7 @@
 // Job 19 (issue 5): the activity config from the cache or the host, the bundle's MD5 check and download, the
 // ready event, the valid window, the prechecks, the prefab loads, the chest coin times and the path guard.
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -150,6 +151,27 @@ public class ActivityConfigTests : IDisposable
         } finally {
             server.Close();
         }
+    }
+
+    [Fact]
+    public void AFailureIsReportedAlsoWhenAnEarlierFileIsWrittenLast()
+    {
+        World.Reset();
+        RemoteConfigHelper helper = RemoteConfigHelper.Instance;
+        Directory.CreateDirectory(Dir);
+        // A pipe: writing the first file waits until the test reads it, after the second has failed.
+        // The waiting write holds a pool thread; the second read needs another one at once.
+        ThreadPool.SetMinThreads(8, 8);
+        string first = Path.Combine(Dir, "first");
+        Process.Start("mkfifo", first).WaitForExit();
+        int[] failed = null;
+        helper.DownloadFilesAsync("activity", new[] { "first", "second" },
+            new[] { SourceUrl(), "file://" + Path.Combine(World.Root, "no-such-file") }, f => failed = f);
+        World.RunUntil(() => { Thread.Sleep(1); return false; }, 0.5f);
+        Assert.Null(failed);
+        Assert.Equal(BundleText, File.ReadAllText(first));
+        Assert.True(Until(() => failed != null));
+        Assert.Equal(new[] { 1 }, failed);
     }
 
     [Theory]
