@@ -28,6 +28,7 @@ public class CardDraggableListener : MonoBehaviour, IPointerDownHandler, IDragHa
     public void OnDrag(PointerEventData eventData)
     {
 
+        mHasMoved = true;
         if (!mIsDragEnabled)
         {
 
@@ -40,16 +41,20 @@ public class CardDraggableListener : MonoBehaviour, IPointerDownHandler, IDragHa
 
         transform.position += offset;
         listenerDelegate.OnCardDragMoved(gameObject, eventData, offset);
-        mHasMoved = true;
     }
 
     /// <summary>
-    /// Always ends the drag, also when its begin was refused: that is how the stock is tapped.
+    /// Ends the drag when it was enabled, or when the pointer did not move: a refused press
+    /// released in place is still a tap, which is how the stock is tapped.
     /// </summary>
     public void OnPointerUp(PointerEventData eventData)
     {
 
-        listenerDelegate.OnCardDragEnded(gameObject, eventData, mHasMoved);
+        if (mIsDragEnabled || !mHasMoved)
+        {
+
+            listenerDelegate.OnCardDragEnded(gameObject, eventData, mHasMoved);
+        }
 
         mIsDragEnabled = false;
         mHasMoved = false;

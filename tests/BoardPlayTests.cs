@@ -274,7 +274,17 @@ public class BoardJobTests
         Assert.DoesNotContain(GameView.EventType.ConcatCardBegin, Play.events);
         Play.Tap(c[1]);
         Assert.Equal(c[5], Play.Pile(c[1]).Reverse<CardModel>().Skip(1).First());
-        Play.Tap(c[2]);
+        // A press refused while the ace flies, dragged and released after the flight, is no tap.
+        Play.Drag(Play.Obj(c[2]), null, 0);
+        Assert.True(Play.view.isRunningAnimate);
+        var l = Play.Obj(c[3]).GetComponent<CardDraggableListener>();
+        var pile = Play.Pile(c[3]);
+        l.OnPointerDown(new PointerEventData(EventSystem.current));
+        l.OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(50, 50) });
+        World.Run(1f);
+        l.OnPointerUp(new PointerEventData(EventSystem.current));
+        World.Run(1f);
+        Assert.Same(pile, Play.Pile(c[3]));
         Play.Tap(c[3]);
         Assert.Equal(new[] { c[2], c[3] }, Play.Pile(c[3]));
     }
