@@ -2171,12 +2171,9 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 
             ActionRunWait showEff = new ActionRunWait(this, 0.15f);
 
-            if (mLeftHand)
-            {
-                Vector3 scaler = usingMagicStick.transform.localScale;
-                scaler.x *= -1;
-                usingMagicStick.transform.localScale = scaler;
-            }
+            Vector3 scaler = usingMagicStick.transform.localScale;
+            scaler.x = mLeftHand ? -Mathf.Abs(scaler.x) : Mathf.Abs(scaler.x);
+            usingMagicStick.transform.localScale = scaler;
 
             showEff.doneCallback = (ActionRun a) =>
             {
@@ -3190,9 +3187,11 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
         {
 
             // Recycle glows
-            mUsingCardGlow.Remove(glow);
-            glow.SetActive(false);
-            ObjectPool.Instance.RecycleObject(CARD_GLOW_PREFAB_PATH, glow);
+            if (mUsingCardGlow.Remove(glow))
+            {
+                glow.SetActive(false);
+                ObjectPool.Instance.RecycleObject(CARD_GLOW_PREFAB_PATH, glow);
+            }
 
             // Hide the card object
             card.SetActive(false);

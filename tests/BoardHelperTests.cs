@@ -237,6 +237,11 @@ public class CollectAndCelebrateTests
         Assert.True(World.RunUntil(() => events.Count == 2, 60));
         World.Run(2);
         v.SkipCelebrate();
+        var glows = Enumerable.Range(0, 4).Select(i => v.foundationController.transform.GetChild(i).GetChild(0).gameObject).ToList();
+        Assert.All(glows, g => Assert.True(g.activeSelf && g.name == "CardGlow(Clone)"));
+        Assert.True(World.RunUntil(() => Board.Cards(v).Any(c => c.activeSelf && c.transform.childCount > 0), 1));
+        v.CleanCelebrate();  // while a card still flies with its glow
+        Assert.All(glows, g => Assert.False(g.activeSelf));
         World.Run(3);
         int thrown = Board.Cards(v).Count(c => !c.activeSelf);
         World.Run(30);
@@ -244,11 +249,10 @@ public class CollectAndCelebrateTests
         Assert.InRange(thrown, 3, 6);
         Assert.Equal(2, events.Count);
 
-        var glows = Enumerable.Range(0, 4).Select(i => v.foundationController.transform.GetChild(i).GetChild(0).gameObject).ToList();
-        Assert.All(glows, g => Assert.True(g.activeSelf && g.name == "CardGlow(Clone)"));
-        v.CleanCelebrate();
-        Assert.All(glows, g => Assert.False(g.activeSelf));
-        Assert.Contains(ObjectPool.Instance.GetObject("Prefabs/Effects/CardGlow"), glows);
+        // Each glow went back to the pool once: it hands out no glow twice.
+        var handed = Enumerable.Range(0, 16).Select(i => ObjectPool.Instance.GetObject("Prefabs/Effects/CardGlow")).ToList();
+        Assert.Equal(16, handed.Distinct().Count());
+        Assert.All(glows, g => Assert.Contains(g, handed));
     }
 
     [Theory]
@@ -316,6 +320,25 @@ public class MagicStickTests
         var card = GameObject.Find(Board.Name(expected));
         Assert.Equal(expected[0] == 'A' ? "F1" : "F0", Board.Where(card.transform.position));
         Assert.True(card.GetComponent<CardController>().frontShown);
+    }
+
+    [Fact]
+    public void StickFacesTheHandOnEveryUse()
+    {
+        var v = World.Start().gameView;
+        Board.Lay(v, "T0 -AS,T1 -AH,T2 -2S");
+        Func<int> use = () =>
+        {
+            v.UseMagicStick();
+            Assert.True(World.RunUntil(() => GameObject.Find("mseffect(Clone)") != null, 1));
+            int facing = Math.Sign(GameObject.Find("mseffect(Clone)").transform.localScale.x);
+            Assert.True(World.RunUntil(() => !v.isRunningAnimate, 5));
+            return facing;
+        };
+        Prefs.Instance.SetInt("left_hand_mode", 1);
+        Assert.Equal(new[] { -1, -1 }, new[] { use(), use() });
+        Prefs.Instance.SetInt("left_hand_mode", 0);
+        Assert.Equal(1, use());
     }
 }
 
