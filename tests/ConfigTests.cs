@@ -4,11 +4,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -125,24 +123,14 @@ public class ActivityConfigTests : IDisposable
     public void FailedDownloadIsRetriedUntilItSucceeds()
     {
         World.Reset();
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        string prefix = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-        probe.Stop();
-        var server = new HttpListener();
-        server.Prefixes.Add(prefix);
-        server.Start();
         int requests = 0;
-        Task.Run(async () => {
-            while (true) {
-                HttpListenerContext context = await server.GetContextAsync();
-                // The first request fails (404); later ones get the bundle.
-                bool ok = Interlocked.Increment(ref requests) > 1;
-                context.Response.StatusCode = ok ? 200 : 404;
-                if (ok) context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(BundleText));
-                context.Response.Close();
-            }
-        });
+        string prefix;
+        HttpListener server = World.Serve(context => {
+            // The first request fails (404); later ones get the bundle.
+            bool ok = Interlocked.Increment(ref requests) > 1;
+            context.Response.StatusCode = ok ? 200 : 404;
+            if (ok) context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(BundleText));
+        }, out prefix);
         try {
             Host(Config(prefix + "activity.bundle", Today, Today.AddDays(1)));
             StartUntilReady();

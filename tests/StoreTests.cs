@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -201,27 +200,12 @@ public class StoreThumbTests
         World.Reset();
         string file = Path.Combine(World.Root, "thumb11.png");
         File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
-        var tcp = new TcpListener(IPAddress.Loopback, 0);
-        tcp.Start();
-        string server = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/";
-        tcp.Stop();
-        var http = new HttpListener();
-        http.Prefixes.Add(server);
-        http.Start();
-        new Thread(() =>
+        string server;
+        HttpListener http = World.Serve(c =>
         {
-            try
-            {
-                while (true)
-                {
-                    HttpListenerContext c = http.GetContext();
-                    c.Response.StatusCode = c.Request.Url.AbsolutePath == "/t.png" ? 200 : 404;
-                    c.Response.OutputStream.Write(new byte[] { 4, 5, 6 }, 0, 3);
-                    c.Response.Close();
-                }
-            }
-            catch { }
-        }) { IsBackground = true }.Start();
+            c.Response.StatusCode = c.Request.Url.AbsolutePath == "/t.png" ? 200 : 404;
+            c.Response.OutputStream.Write(new byte[] { 4, 5, 6 }, 0, 3);
+        }, out server);
         string catalog = Catalog(1, Item("1000011", 3, 1, "file://" + file),
             Item("1000012", 3, 1, server + "t.png"), Item("1000013", 3, 1, server + "none.png"));
         Write("backdrop.json", catalog);

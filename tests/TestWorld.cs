@@ -2,6 +2,9 @@
 // test, and the scene as the example builds it.
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -55,5 +58,31 @@ public static class World
     public static void Run(float seconds)
     {
         EngineLoop.RunFor(seconds);
+    }
+
+    /// <summary>An HTTP server on a free local port that answers each request on its own thread; Close it after.</summary>
+    public static HttpListener Serve(Action<HttpListenerContext> answer, out string prefix)
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        prefix = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+        probe.Stop();
+        var server = new HttpListener();
+        server.Prefixes.Add(prefix);
+        server.Start();
+        new Thread(() =>
+        {
+            try
+            {
+                while (true)
+                {
+                    HttpListenerContext context = server.GetContext();
+                    answer(context);
+                    context.Response.Close();
+                }
+            }
+            catch { }  // closed
+        }) { IsBackground = true }.Start();
+        return server;
     }
 }
