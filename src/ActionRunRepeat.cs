@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 ///重复某操作。
 public class ActionRunRepeat : ActionRun
@@ -9,6 +10,7 @@ public class ActionRunRepeat : ActionRun
 	public const int REPEAT_FOREVER = -1;
 
 	protected int mDoneActionCount;
+	protected bool mRunningTarget;
 
 	public ActionRunRepeat(MonoBehaviour runner, ActionRun action, int repeatCount) : base(runner)
 	{
@@ -29,8 +31,25 @@ public class ActionRunRepeat : ActionRun
 		mDoneActionCount++;
 		if (mDoneActionCount == repeatCount)
 			OnActionDone ();
+		else if (mRunningTarget)
+			// Done inside its own Run: the next run waits a frame, so the stack does not grow.
+			coroutine = Runner.StartCoroutine(RunTargetNextFrame());
 		else
-			targetAction.Run();
+			RunTarget();
+	}
+
+	private void RunTarget()
+	{
+		mRunningTarget = true;
+		targetAction.Run();
+		mRunningTarget = false;
+	}
+
+	private IEnumerator RunTargetNextFrame()
+	{
+		yield return null;
+		if (!mIsStopped)
+			RunTarget();
 	}
 
 	public override void Stop()
@@ -48,6 +67,6 @@ public class ActionRunRepeat : ActionRun
 		OnActionStarted ();
 		// Replaces any done callback already set on the target action.
 		targetAction.doneCallback = OnOneActionDone;
-		targetAction.Run ();
+		RunTarget ();
 	}
 }

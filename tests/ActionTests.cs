@@ -258,11 +258,15 @@ public class ActionTests
         World.Run(0.25f);
         Assert.Equal(1, spawnCalls.dones);
 
-        // Repeat a count: the child runs that many times, then one done.
+        // Repeat a count: the child runs that many times, then one done; a child done inside its
+        // own Run runs again on the next frame, so the stack does not grow.
         int n = 0;
+        var depths = new List<int>();
         var repCalls = new Calls();
-        var rep = (ActionRunRepeat)Go(repCalls, new ActionRunRepeat(mRunner, new ActionRunCallFunc(mRunner, () => n++), 3));
+        var rep = (ActionRunRepeat)Go(repCalls, new ActionRunRepeat(mRunner, new ActionRunCallFunc(mRunner, () => { n++; depths.Add(new System.Diagnostics.StackTrace().FrameCount); }), 3));
+        World.Run(0.1f);
         Assert.Equal(new[] { 3, 3, 1 }, new[] { n, rep.doneCount, repCalls.dones });
+        Assert.Equal(depths[1], depths[2]);
 
         // Forever: until stopped, and no done callback.
         var ticks = new Calls();
