@@ -320,6 +320,10 @@ public class ThemeStore : MonoBehaviour
         if (refreshCallbackDic.ContainsKey(type))
         {
             refreshCallbackDic[type] -= callback;
+            if (refreshCallbackDic[type] == null)
+            {
+                refreshCallbackDic.Remove(type);
+            }
         }
     }
 

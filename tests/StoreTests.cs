@@ -184,6 +184,16 @@ public class StoreCatalogTests
             Assert.Equal(2, Prefs.Instance.GetInt(Prefs.UNSEEN_NEW_CARDFACE_COUNT));
             Assert.Equal(5, Prefs.Instance.GetInt(Prefs.STORE_VERSION_CARDFACE));
             Assert.Equal(2, heard);
+
+            // The only refresh callback of a type taken off: a reply for that type calls none.
+            ThemeStore.OnRefreshComplete refresh = () => heard += 10;
+            ThemeStore.Instance.RegisterRefreshCallback(T.CardFace, refresh);
+            ThemeStore.Instance.UnregisterRefreshCallback(T.CardFace, refresh);
+            var reply = new SimpleJSON.JSONClass();
+            reply["what"] = Message.HOME_UPDATE_THEME_STORE_CARD_FACE_RESPONSE;
+            reply["extra"] = Catalog(6);
+            ThemeStore.Instance.HandleStoreResult(reply.ToString());
+            Assert.Equal(3, heard);
         }
         finally
         {
