@@ -349,16 +349,14 @@ public class ThemeStore : MonoBehaviour
         //排序
         resource.Sort(delegate (ThemeBean x, ThemeBean y)
         {
-            if (x.winCount > 0 && y.winCount < 0)
+            if (x.winCount > 0 && y.winCount <= 0)
             {
                 return -1;
             }
-            if (x.winCount < 0 && y.winCount > 0)
+            if (x.winCount <= 0 && y.winCount > 0)
             {
                 return 1;
             }
-            // Two beans with equal positive winCount both return 1, so their relative order is not
-            // stable.
             if (x.winCount > 0 && y.winCount > 0)
             {
                 if (x.winCount < y.winCount)

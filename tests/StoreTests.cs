@@ -145,7 +145,7 @@ public class StoreCatalogTests
     }
 
     [Fact]
-    public void SortPutsPack1000000FirstThenWeightZeroPositiveWeightsAndWinCounts()
+    public void SortPutsPack1000000FirstThenPositiveWinCountsWeightZeroAndPositiveWeights()
     {
         World.Reset();
         ThemeStore store = ThemeStore.Instance;
@@ -154,9 +154,9 @@ public class StoreCatalogTests
             Bean(1000034, 0, 0), Bean(1000035, 2, 0), Bean(1000036, -1, 3) } };
 
         List<int> ids = Ids(T.Backdrop);
-        Assert.Equal(1000000, ids[0]);
-        Assert.Equal(new[] { 1000001, 1000034 }, ids.GetRange(1, 2).OrderBy(i => i));
-        Assert.Equal(new[] { 1000035, 1000032, 1000036, 1000031, 1000033 }, ids.Skip(3));
+        Assert.Equal(new[] { 1000000, 1000036, 1000031 }, ids.Take(3));
+        Assert.Equal(new[] { 1000001, 1000034 }, ids.GetRange(3, 2).OrderBy(i => i));
+        Assert.Equal(new[] { 1000035, 1000032, 1000033 }, ids.Skip(5));
 
         // A theme list from the host keeps its order; one without host data is sorted.
         foreach (bool fromHost in new[] { true, false })
