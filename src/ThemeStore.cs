@@ -363,7 +363,7 @@ public class ThemeStore : MonoBehaviour
                 {
                     return -1;
                 }
-                return 1;
+                return x.winCount > y.winCount ? 1 : 0;
             }
 
 
@@ -381,7 +381,7 @@ public class ThemeStore : MonoBehaviour
                 {
                     return -1;
                 }
-                return 1;
+                return x.weight > y.weight ? 1 : 0;
             }
             if (x.weight > 0 && y.weight < 0)
             {
