@@ -31,7 +31,6 @@ public class DialogAwardItemController : DialogController
 
     /// <summary>
     /// Destroys the texture only when the loader passed ownership. Bundle textures are left alone.
-    /// base.OnDestroy is not called.
     /// </summary>
     protected override void OnDestroy()
     {
@@ -39,6 +38,7 @@ public class DialogAwardItemController : DialogController
         {
             Object.Destroy(image.texture);
         }
+        base.OnDestroy();
     }
 
     public void OnClickButtonUse()

@@ -83,7 +83,7 @@ public class DialogJobTests
         Assert.False(award.backCancelable);
         if (use) award.OnClickButtonUse(); else award.OnClickButtonCancel();
         Notification.Publisher.Instance.Unsubscribe(Prefs.UNSEEN_BACKDROP_CHANGE, onChange);
-        Assert.Contains(ET.AnimateDismissFinish, events);
+        Assert.Equal(new[] { ET.AnimateShowStart, ET.AnimateShowFinish, ET.AnimateDismissStart, ET.AnimateDismissFinish, ET.OnDestroy }, events);
         Assert.True(go == null);
         Assert.Equal(use ? 1000001 : 0, Prefs.Instance.GetInt("selected_background"));
         Assert.Equal(use ? 2 : 3, Prefs.Instance.GetInt(Prefs.UNSEEN_NEW_BACKDROP_COUNT));
