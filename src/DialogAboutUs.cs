@@ -28,10 +28,6 @@ public class DialogAboutUs : DialogController
 	[SerializeField]
 	private Text m_versionMsg;
 
-	/// <summary>
-	/// Overrides Start without calling base.Start, so no Canvas is added and no show events fire
-	/// for this dialog.
-	/// </summary>
 	protected override void Start()
 	{
 		//加载版本信息
@@ -39,6 +35,7 @@ public class DialogAboutUs : DialogController
 		int versionCode = AppUtils.VERSION_CODE;
 		versionName = "V" + versionName + " (" + versionCode + ")";
 		m_versionMsg.text = versionName;
+		base.Start();
 	}
 
 	public void OnClickSupport()

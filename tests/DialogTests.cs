@@ -48,8 +48,11 @@ public class DialogJobTests
     public void AboutShowsVersionAndSendsLinks()
     {
         World.Start();
+        var events = Events();
         var about = Open<DialogAboutUs>("DialogAboutUs");
         World.Run(0.1f);
+        Assert.Equal(new[] { ET.AnimateShowStart, ET.AnimateShowFinish }, events);
+        Assert.NotNull(about.GetComponent<Canvas>());
         Assert.Equal("V" + AppUtils.VERSION_NAME + " (" + AppUtils.VERSION_CODE + ")", about.transform.Find("TextVersion").GetComponent<Text>().text);
         about.OnClickSupport();
         Assert.StartsWith("DialogRedeemCode", DialogManager.Instance.dialogs[1].name);
