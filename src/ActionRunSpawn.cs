@@ -36,8 +36,13 @@ public class ActionRunSpawn : ActionRun
 		int count = mList.Count;
 		for (int i = 0; i < count; i++)
 		{
-			// Overwrites each child's done callback.
-			mList[i].doneCallback = OnOneActionDone;
+			// Keeps each child's own done callback, called before the spawn counts the child.
+			DoneCallback callback = mList[i].doneCallback;
+			mList[i].doneCallback = delegate(ActionRun doneAction) {
+				if (callback != null)
+					callback(doneAction);
+				OnOneActionDone(doneAction);
+			};
 			mList[i].Run ();
 		}
 	}
