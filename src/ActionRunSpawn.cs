@@ -22,7 +22,6 @@ public class ActionRunSpawn : ActionRun
 	protected void OnOneActionDone(ActionRun action)
 	{
 		mDoneActionCount++;
-		// An empty list never finishes, because no child calls back.
 		if (mDoneActionCount == mList.Count)
 			OnActionDone ();
 	}
@@ -45,6 +44,9 @@ public class ActionRunSpawn : ActionRun
 			};
 			mList[i].Run ();
 		}
+		// An empty list finishes at once, as a sequence does.
+		if (count == 0)
+			OnActionDone ();
 	}
 	
 	public override void Stop ()
