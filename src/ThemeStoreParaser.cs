@@ -64,7 +64,7 @@ public class ThemeStoreParaser
             JSONClass itemRoot = listJson[i][ThemeStoreParaser.KEY_CONTENT_INFO].AsObject;
 
             //id 解码
-            string pkgNmae = (string)itemRoot[ThemeStoreParaser.KEY_ID];
+            string pkgNmae = (string)itemRoot[ThemeStoreParaser.KEY_ID] ?? string.Empty;
             pkgNmae = pkgNmae.Replace(ThemeStoreParaser.ID_PREFIX, string.Empty);
             int id = -1;
             int.TryParse(pkgNmae, out id);
