@@ -70,7 +70,7 @@ public class BottomMenuBarController : MonoBehaviour
 
     public void Show(bool withAnimate)
     {
-        var animMoveTo = new ActionRunMoveTo(this, transform, transform.position + new Vector3(0, mHeight, 0), 0.2f);
+        var animMoveTo = new ActionRunMoveTo(this, transform, transform.position + new Vector3(0, mHeight, 0), withAnimate ? 0.2f : 0f);
         var animCallFunc = new ActionRunCallFunc(this, delegate
         {
             mAnimateAction = null;
@@ -85,7 +85,7 @@ public class BottomMenuBarController : MonoBehaviour
 
     public void Hide(bool withAnimate)
     {
-        var animMoveTo = new ActionRunMoveTo(this, transform, transform.position - new Vector3(0, mHeight, 0), 0.2f);
+        var animMoveTo = new ActionRunMoveTo(this, transform, transform.position - new Vector3(0, mHeight, 0), withAnimate ? 0.2f : 0f);
         var animCallFunc2 = new ActionRunCallFunc(this, delegate
         {
             mBannerHeight = 0;
