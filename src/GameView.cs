@@ -1487,7 +1487,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 
             });
 
-            mCountDownToAutoHint = new ActionRunRepeat(this, new ActionRunSequence(this, new ActionRun[] { wait, callfunc }), -1);
+            mCountDownToAutoHint = new ActionRunRepeat(this, new ActionRunSequence(this, new ActionRun[] { wait, callfunc }), ActionRunRepeat.REPEAT_FOREVER);
             mCountDownToAutoHint.Run();
 
         }
@@ -3085,8 +3085,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
             ActionRunAlphaChangeTo fadeInAction = new ActionRunAlphaChangeTo(this, accessor, 0.8f, 1);
             ActionRunAlphaChangeTo fadeOutAction = new ActionRunAlphaChangeTo(this, accessor, 0, 1);
 
-            // -1 repeats the fade until the action is stopped.
-            mFadeInAndOut[i] = new ActionRunRepeat(this, new ActionRunSequence(this, new ActionRun[] { fadeInAction, fadeOutAction }), -1);
+            // Repeats the fade until the action is stopped.
+            mFadeInAndOut[i] = new ActionRunRepeat(this, new ActionRunSequence(this, new ActionRun[] { fadeInAction, fadeOutAction }), ActionRunRepeat.REPEAT_FOREVER);
             mFadeInAndOut[i].Run();
         }
 
@@ -3178,7 +3178,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
         new ActionRunAlphaChangeTo(this, new SpriteRendererAlphaAccessor(glow.GetComponent<SpriteRenderer>()), 1, throwTime * 0.8f).Run();
 
 
-        ActionRun repeatRotate = new ActionRunRepeat(card.GetComponent<CardController>(), new ActionRunRotateBy(card.GetComponent<CardController>(), card.transform, new Vector3(0, 0, 90), 0.1f), -1);
+        ActionRun repeatRotate = new ActionRunRepeat(card.GetComponent<CardController>(), new ActionRunRotateBy(card.GetComponent<CardController>(), card.transform, new Vector3(0, 0, 90), 0.1f), ActionRunRepeat.REPEAT_FOREVER);
         repeatRotate.Run();
 
 
