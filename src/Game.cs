@@ -78,7 +78,7 @@ public class Game : IBasicGameData
             }
         }
 
-        List<CardModel> stock = mCards[(int)ContainerType.DECK][0];
+        List<CardModel> stock = mCards[(int)ContainerType.DECK][(int)DeckController.Position.BASE];
         while (next < ids.Length) {
             stock.Add(new CardModel(ids[next++]));
         }

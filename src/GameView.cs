@@ -240,7 +240,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
             List<CardModel>[] deck = this[ContainerType.DECK];
             // Otherwise the stock must be empty and the waste must have at most one card, because
             // a buried waste card may be unreachable once recycling is limited.
-            return unrevealedCount == 0 && deck[0].Count == 0 && deck[1].Count <= 1;
+            return unrevealedCount == 0 && deck[(int)DeckController.Position.BASE].Count == 0 && deck[(int)DeckController.Position.RESPOUNSE].Count <= 1;
         }
     }
 
@@ -765,15 +765,15 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
         List<CardModel>[] decks = this[ContainerType.DECK];
         List<CardModel>[] tableau = this[ContainerType.TABLEAU];
 
-        for (int i = 0; i < decks[0].Count; i++)
+        for (int i = 0; i < decks[(int)DeckController.Position.BASE].Count; i++)
         {
 
-            GetGameObjectWithCardId(decks[0][i].id).transform.position = GetCardTargetWorldPosition(new CardPosition(ContainerType.DECK, (int)DeckController.Position.BASE, i));
+            GetGameObjectWithCardId(decks[(int)DeckController.Position.BASE][i].id).transform.position = GetCardTargetWorldPosition(new CardPosition(ContainerType.DECK, (int)DeckController.Position.BASE, i));
         }
 
         // The top stock card is where every tableau card starts during the deal. This needs a
         // non-empty stock.
-        Vector3 origin = GetGameObjectWithCardId(decks[0][decks[0].Count - 1].id).transform.position;
+        Vector3 origin = GetGameObjectWithCardId(decks[(int)DeckController.Position.BASE][decks[(int)DeckController.Position.BASE].Count - 1].id).transform.position;
 
         for (int i = 0; i < tableau.Length; i++)
         {
@@ -1911,7 +1911,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 
                     // A draw of 0 (recycle) when the stock is empty, otherwise as many cards as a
                     // normal draw.
-                    return new Operation(Operation.Type.DRAW, new DrawData(deck[0].Count == 0 ? 0 : Math.Min(maxDrawCount, deck[0].Count)));
+                    return new Operation(Operation.Type.DRAW, new DrawData(deck[(int)DeckController.Position.BASE].Count == 0 ? 0 : Math.Min(maxDrawCount, deck[(int)DeckController.Position.BASE].Count)));
                 }
 
             }
@@ -1939,7 +1939,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
                 else
                 {
 
-                    return new Operation(Operation.Type.DRAW, new DrawData(deck[0].Count == 0 ? 0 : Math.Min(maxDrawCount, deck[0].Count)));
+                    return new Operation(Operation.Type.DRAW, new DrawData(deck[(int)DeckController.Position.BASE].Count == 0 ? 0 : Math.Min(maxDrawCount, deck[(int)DeckController.Position.BASE].Count)));
                 }
 
             }
@@ -2486,7 +2486,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
         }
 
         // When the stock is empty, the stock base shows whether a recycle is still allowed.
-        if (this[ContainerType.DECK][0].Count == 0)
+        if (this[ContainerType.DECK][(int)DeckController.Position.BASE].Count == 0)
         {
 
             if (HasReachedDeckTraverseLimit())
@@ -2811,16 +2811,16 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
     {
         List<CardModel>[] deck = this[ContainerType.DECK];
 
-        if (deck[1].Count > 0)
+        if (deck[(int)DeckController.Position.RESPOUNSE].Count > 0)
         {
 
-            yield return this[new CardPosition(ContainerType.DECK, 1, deck[1].Count - 1)].id;
+            yield return this[new CardPosition(ContainerType.DECK, (int)DeckController.Position.RESPOUNSE, deck[(int)DeckController.Position.RESPOUNSE].Count - 1)].id;
 
         }
 
 
         // No stock left and no recycle allowed, so only the waste top can be reached.
-        if (deck[0].Count == 0 && HasReachedDeckTraverseLimit())
+        if (deck[(int)DeckController.Position.BASE].Count == 0 && HasReachedDeckTraverseLimit())
         {
 
             yield break;
@@ -2828,7 +2828,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 
         // Traverse the card pile from the beginning
 
-        int row = deck[0].Count;
+        int row = deck[(int)DeckController.Position.BASE].Count;
         while (row != 0)
         {
 
@@ -2850,10 +2850,10 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
         {
 
             row += maxDrawCount;
-            if (row < deck[1].Count - 1)
+            if (row < deck[(int)DeckController.Position.RESPOUNSE].Count - 1)
             {
 
-                yield return this[new CardPosition(ContainerType.DECK, 1, row)].id;
+                yield return this[new CardPosition(ContainerType.DECK, (int)DeckController.Position.RESPOUNSE, row)].id;
 
             }
             else
@@ -2867,14 +2867,14 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 
         // row may define not in following cases
 
-        if (row != deck[1].Count - 1)
+        if (row != deck[(int)DeckController.Position.RESPOUNSE].Count - 1)
         {
 
-            row = deck[1].Count - 1 - row + deck[0].Count;
+            row = deck[(int)DeckController.Position.RESPOUNSE].Count - 1 - row + deck[(int)DeckController.Position.BASE].Count;
             while (row > 0)
             {
 
-                yield return this[new CardPosition(ContainerType.DECK, 0, row)].id;
+                yield return this[new CardPosition(ContainerType.DECK, (int)DeckController.Position.BASE, row)].id;
 
                 row -= maxDrawCount;
 
@@ -2937,7 +2937,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
                 else
                 {
 
-                    yield return new Operation(Operation.Type.DRAW, new DrawData(deck[0].Count == 0 ? 0 : Math.Min(maxDrawCount, deck[0].Count)));
+                    yield return new Operation(Operation.Type.DRAW, new DrawData(deck[(int)DeckController.Position.BASE].Count == 0 ? 0 : Math.Min(maxDrawCount, deck[(int)DeckController.Position.BASE].Count)));
 
                 }
 
@@ -2965,7 +2965,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
                 else
                 {
 
-                    yield return new Operation(Operation.Type.DRAW, new DrawData(deck[0].Count == 0 ? 0 : Math.Min(maxDrawCount, deck[0].Count)));
+                    yield return new Operation(Operation.Type.DRAW, new DrawData(deck[(int)DeckController.Position.BASE].Count == 0 ? 0 : Math.Min(maxDrawCount, deck[(int)DeckController.Position.BASE].Count)));
 
                 }
 
