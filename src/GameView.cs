@@ -829,7 +829,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
                 }
                 else
                 {
-                    CardController cardController = (CardController)obj.GetComponent("CardController");
+                    CardController cardController = obj.GetComponent<CardController>();
 
                     ActionRun flip = cardController.CreateFlipAction(false, 0.5f);
                     new ActionRunSequence(this, new ActionRun[] { wait, new ActionRunSpawn(this, new ActionRun[] { flip, moveTo }), callFunc }).Run();
@@ -886,7 +886,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
             return false;
         }
 
-        if ((ContainerType)cardPosition.containerType == ContainerType.DECK)
+        if (cardPosition.containerType == ContainerType.DECK)
         {
 
             if (cardPosition.col == (int)DeckController.Position.BASE)
@@ -1137,14 +1137,14 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 
             //  shake deck 1
 
-            CardController deck1CardCtrl = GetGameObjectWithCardId(deck[(int)DeckController.Position.RESPOUNSE][deck[(int)DeckController.Position.RESPOUNSE].Count - 1].id).GetComponent("CardController") as CardController;
+            CardController deck1CardCtrl = GetGameObjectWithCardId(deck[(int)DeckController.Position.RESPOUNSE][deck[(int)DeckController.Position.RESPOUNSE].Count - 1].id).GetComponent<CardController>();
             if (deck1CardCtrl.isShaking)
             {
 
                 List<GameObject> shakingCards = new List<GameObject>();
                 shakingCards.Add(deck1CardCtrl.gameObject);
 
-                ((Animator)deck1CardCtrl.GetComponent("Animator")).Play("Idle");
+                deck1CardCtrl.GetComponent<Animator>().Play("Idle");
                 PutDownCards(shakingCards);
             }
         }
@@ -2505,7 +2505,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 
         Debug.Log("flip == " + position + "  reversed = " + isReversed);
         GameObject obj = GetGameObjectWithCardId(this[position].id);
-        CardController cardController = (CardController)obj.GetComponent("CardController");
+        CardController cardController = obj.GetComponent<CardController>();
         ActionRun actionFlip = cardController.CreateFlipAction(false, 0.25f);
         actionFlip.doneCallback = (ActionRun action) =>
         {
@@ -2595,7 +2595,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 
                     GameObject foundationTempObj = GetGameObjectAtColBase(new ColumnPosition(toPosition));
 
-                    GameObject effectObj = (GameObject)UnityEngine.Object.Instantiate(
+                    GameObject effectObj = UnityEngine.Object.Instantiate(
                         Resources.Load<GameObject>("Prefabs/Effects/pokereffect"),
                         foundationTempObj.transform.position,
                         new Quaternion());

@@ -57,7 +57,7 @@ public class ObjectPool
 
     private GameObject CreateObject(string resPath)
     {
-        GameObject obj = (GameObject)Object.Instantiate(Resources.Load<GameObject>(resPath));
+        GameObject obj = Object.Instantiate(Resources.Load<GameObject>(resPath));
         obj.SetActive(false);
         return obj;
     }

@@ -253,7 +253,7 @@ public class ThemeStore : MonoBehaviour
             Prefs.Instance.SetInt(unseenNewItemPrefKey, Prefs.Instance.GetInt(unseenNewItemPrefKey) + 1);
             Prefs.Instance.SetInt(itemStoreVersionPrefKey, newVersion);
             Prefs.Instance.Save();
-            Notification.Publisher.Instance.Publish(itemChangeObserverNotifyKey, (Notification.EventArgs)null);
+            Notification.Publisher.Instance.Publish(itemChangeObserverNotifyKey, null);
         }
 
         // Callbacks fire only for known types, and only after the data and the unseen count are

@@ -16,7 +16,6 @@ namespace UnityEngine
         public Transform transform => mGameObject.transform;
 
         public T GetComponent<T>() => mGameObject.GetComponent<T>();
-        public Component GetComponent(string type) => mGameObject.GetComponent(type);
         public T GetComponentInParent<T>(bool includeInactive = false) => mGameObject.GetComponentInParent<T>(includeInactive);
 
         /// <summary>Stand-in hook: called once a frame (after LateUpdate) on every component of an active object

@@ -168,14 +168,6 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>By the component class's name (or full name).</summary>
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in mComponents)
-                if ((c.GetType().Name == type || c.GetType().FullName == type) && !c.mDestroyed) return c;
-            return null;
-        }
-
         /// <summary>This object, then its parents; only active objects unless includeInactive.</summary>
         public T GetComponentInParent<T>(bool includeInactive = false)
         {
