@@ -464,8 +464,6 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
     private Vector3 GetCardTargetWorldPosition(CardPosition position)
     {
 
-        List<CardModel>[] sectors = this[position.containerType];
-
         switch (position.containerType)
         {
 
@@ -1207,8 +1205,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
         if (mHistoryOperations.Count > 0)
         {
 
-            Operation operation = mHistoryOperations.Peek();
-            mHistoryOperations.Pop();
+            Operation operation = mHistoryOperations.Pop();
 
             Debug.Log("undo operation == " + operation);
             // Undo replays the move with isReversed, which takes the cards from toPosition back to
@@ -1877,7 +1874,6 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
                 if (tableau[i].Count > 0)
                 {
                     position = new CardPosition(ContainerType.TABLEAU, i, tableau[i].Count - 1);
-                    operation = null;
                     operation = TryGenerateConcatOperation(position, ContainerType.FOUNDATION);
                     if (operation != null)
                     {
@@ -2564,8 +2560,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
         List<CardModel> fromCol = mCards[fromContainerType][fromColIndex];
         List<CardModel> toCol = mCards[toContainerType][toColIndex];
 
-        List<CardModel> tempList = fromCol.GetRange(fromRowIndex, fromCol.Count - fromRowIndex);
-        toCol.AddRange(tempList);
+        toCol.AddRange(fromCol.GetRange(fromRowIndex, fromCol.Count - fromRowIndex));
 
         fromCol.RemoveRange(fromRowIndex, fromCol.Count - fromRowIndex);
 
@@ -2890,7 +2885,6 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 
         List<CardModel>[] tableau = this[ContainerType.TABLEAU];
         List<CardModel>[] deck = this[ContainerType.DECK];
-        List<CardModel>[] foundation = this[ContainerType.FOUNDATION];
 
         for (int i = 0; i < tableau.Length; ++i)
         {
