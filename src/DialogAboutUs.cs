@@ -31,10 +31,7 @@ public class DialogAboutUs : DialogController
 	protected override void Start()
 	{
 		//加载版本信息
-		string versionName = AppUtils.VERSION_NAME + "";
-		int versionCode = AppUtils.VERSION_CODE;
-		versionName = "V" + versionName + " (" + versionCode + ")";
-		m_versionMsg.text = versionName;
+		m_versionMsg.text = "V" + AppUtils.VERSION_NAME + " (" + AppUtils.VERSION_CODE + ")";
 		base.Start();
 	}
 
