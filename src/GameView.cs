@@ -297,12 +297,12 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
         }
     }
 
-    public List<CardModel>[] this[ContainerType containertType]
+    public List<CardModel>[] this[ContainerType containerType]
     {
 
         get
         {
-            return mCards[(int)containertType];
+            return mCards[(int)containerType];
 
         }
     }
@@ -1888,7 +1888,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
         }
 
         CardPosition pos;
-        foreach (int cardId in GetValidOprandsFromDeck())
+        foreach (int cardId in GetValidOperandsFromDeck())
         {
             pos = GetCardPositionById(cardId);
 
@@ -1915,7 +1915,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
         }
 
 
-        foreach (int cardId in GetValidOprandsFromDeck())
+        foreach (int cardId in GetValidOperandsFromDeck())
         {
 
             pos = GetCardPositionById(cardId);
@@ -2146,16 +2146,16 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
             GameObject cheatDesObj = GetGameObjectWithCardId(this[cheatDestinationPosition.Value].id);
             // Show magic stick
 
-            string magicStckBtnName = mLeftHand ? "ButtonMagicStickLeft" : "ButtonMagicStick";
-            Vector3 magicStickLeftPos = GameObject.Find(magicStckBtnName).transform.position;
-            magicStickLeftPos = new Vector3(magicStickLeftPos.x, magicStickLeftPos.y, -5f);
+            string magicStickBtnName = mLeftHand ? "ButtonMagicStickLeft" : "ButtonMagicStick";
+            Vector3 magicStickBtnPos = GameObject.Find(magicStickBtnName).transform.position;
+            magicStickBtnPos = new Vector3(magicStickBtnPos.x, magicStickBtnPos.y, -5f);
 
             Vector3 stickOffset = new Vector3((mLeftHand ? -1 : 1) * 1.8f, -0.25f, 0f);
 
 
 
             GameObject msInEffect = ObjectPool.Instance.GetObject(MS_IN_PREFAB_PATH);
-            msInEffect.transform.position = magicStickLeftPos;
+            msInEffect.transform.position = magicStickBtnPos;
             msInEffect.SetActive(true);
 
             ParticleSystem msinParticleSys = msInEffect.GetComponent<ParticleSystem>();
@@ -2163,7 +2163,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
             StartCoroutine(ScheduleRecycle(MS_IN_PREFAB_PATH, msInEffect, msinParticleSys.main.duration + msinParticleSys.main.startLifetime.constantMax));
 
             usingMagicStick = ObjectPool.Instance.GetObject(MS_PREFAB_PATH);
-            usingMagicStick.transform.position = magicStickLeftPos + stickOffset;
+            usingMagicStick.transform.position = magicStickBtnPos + stickOffset;
 
             ActionRunWait showEff = new ActionRunWait(this, 0.15f);
 
@@ -2187,7 +2187,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 
             // The stick flies a cubic Bezier from beside the power-up button to the hit point. The
             // two middle points are mirrored in left-hand mode.
-            spline.SetControlPoint(0, magicStickLeftPos + stickOffset);
+            spline.SetControlPoint(0, magicStickBtnPos + stickOffset);
 
 
             spline.SetControlPoint(3, hitPoint);
@@ -2361,7 +2361,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 
         }
 
-        int fromColIndex, toColIndex, cardCount, bakCount;;
+        int fromColIndex, toColIndex, cardCount, bakCount;
         if (!isReversed)
         {
             if (drawCount == 0)
@@ -2802,7 +2802,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
     /// card a future draw would leave on top. For example, with 7 stock cards and draw 3, stock
     /// rows 4, 1 and 0 follow.
     /// </summary>
-    private IEnumerable<int> GetValidOprandsFromDeck()
+    private IEnumerable<int> GetValidOperandsFromDeck()
     {
         List<CardModel>[] deck = this[ContainerType.DECK];
 
@@ -2912,7 +2912,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
             }
         }
 
-        foreach (int cardId in GetValidOprandsFromDeck())
+        foreach (int cardId in GetValidOperandsFromDeck())
         {
 
             CardPosition position = GetCardPositionById(cardId);
@@ -2939,7 +2939,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
 
         }
 
-        foreach (int cardId in GetValidOprandsFromDeck())
+        foreach (int cardId in GetValidOperandsFromDeck())
         {
 
             CardPosition position = GetCardPositionById(cardId);
@@ -3151,10 +3151,10 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
         card.transform.position = new Vector3(card.transform.position.x, card.transform.position.y, this.takenUpCardPositionZ);
         Vector3 gravity = new Vector3(0, -20f);
 
-        float radomX = UnityEngine.Random.Range(boundingBox.xMin, boundingBox.xMax);
-        float radomY = UnityEngine.Random.Range(boundingBox.yMin, boundingBox.yMax);
-        float totalHorzDistance = radomX - card.transform.position.x;
-        float totalVertDistance = radomY - card.transform.position.y;
+        float randomX = UnityEngine.Random.Range(boundingBox.xMin, boundingBox.xMax);
+        float randomY = UnityEngine.Random.Range(boundingBox.yMin, boundingBox.yMax);
+        float totalHorzDistance = randomX - card.transform.position.x;
+        float totalVertDistance = randomY - card.transform.position.y;
         // Thrown with zero upward speed under gravity -20, so the flight time is sqrt(2*dy/g). For
         // example, a target 5 units lower gives sqrt(0.5) ≈ 0.71 s.
         float throwTime = Mathf.Sqrt(2 * totalVertDistance / gravity.y);
