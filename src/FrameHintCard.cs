@@ -20,7 +20,7 @@ public class FrameHintCard : MonoBehaviour
     /// A new frame around the objects: centred on their bounds in x and y, at the z of the
     /// front-most one so it is drawn over them, and as large as the bounds plus a margin.
     /// </summary>
-    public static GameObject CreateGameObjectObject(List<GameObject> objs)
+    public static GameObject CreateGameObject(List<GameObject> objs)
     {
         Bounds bounds = GetBounds(objs[0]);
         for (int i = 1; i < objs.Count; i++) {

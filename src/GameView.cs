@@ -1293,7 +1293,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
         TakeUpCards(mHintObjects);
 
         // Create frame object
-        GameObject frameObj = FrameHintCard.CreateGameObjectObject(mHintObjects);
+        GameObject frameObj = FrameHintCard.CreateGameObject(mHintObjects);
         frameObj.transform.parent = mHintObjects[0].transform;
 
         // The model is moved for a moment only so that GetCardPositionById and
@@ -1353,7 +1353,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
             List<GameObject> objList = new List<GameObject>();
             objList.Add(GetGameObjectAtColBase(new ColumnPosition(ContainerType.DECK, (int)DeckController.Position.BASE)));
 
-            GameObject frameObj = FrameHintCard.CreateGameObjectObject(objList);
+            GameObject frameObj = FrameHintCard.CreateGameObject(objList);
             mHintObjects.Add(frameObj);
 
             mRunningHintAnimate = new ActionRunSequence(this, new ActionRun[] { 
@@ -1396,7 +1396,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate {
             TakeUpCards(toTransferObjList);
 
             // 1.5 add frame to object
-            GameObject frameObj = FrameHintCard.CreateGameObjectObject(toTransferObjList);
+            GameObject frameObj = FrameHintCard.CreateGameObject(toTransferObjList);
             frameObj.transform.parent = toTransferObjList[0].transform;
             mHintObjects.Add(toTransferObjList[0]);
 
