@@ -49,11 +49,11 @@ public class BottomMenuBarController : MonoBehaviour
     }
 
 
-    private void OnBannerStateChanged(AdManager.BelverioAdState state, int arg2)
+    private void OnBannerStateChanged(AdManager.BelverioAdState state, int bannerHeight)
     {
         if (state == AdManager.BelverioAdState.Shown) {
             // we need base adjust to support different screensize for banner
-            mBannerHeight = arg2 / mScaleFactor;
+            mBannerHeight = bannerHeight / mScaleFactor;
             UpdatePosition();
         } else if (state == AdManager.BelverioAdState.Finished) {
             mBannerHeight = 0;

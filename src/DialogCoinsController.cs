@@ -90,10 +90,10 @@ public class DialogCoinsController : DialogController {
 	{
 		// Once product 2 has been bought, the regular coins dialog is shown instead of the
 		// big-pack offer.
-		string pref = IapManager.IsPurchased(2) 
+		string prefabName = IapManager.IsPurchased(2) 
 			? "DialogCoins"
 			: "DialogBigPack";
-		GameObject go = DialogManager.Instance.LoadDialog(pref);
+		GameObject go = DialogManager.Instance.LoadDialog(prefabName);
 		DialogCoinsController dialogCoins = DialogManager.Instance.ShowDialog(go) as DialogCoinsController;
 		int getFreeCount = Prefs.Instance.GetInt("coins_pack_2500_get_free_count");
 		// The free 2500-coin pack is offered while fewer than 2 have been claimed.

@@ -75,9 +75,9 @@ public class RemoteConfigHelper : MonoBehaviour
         MainThreadHandler.Instance.Enqueue(() => {
             Debug.Log("Get config = " + name);
             AndroidJavaClass unityPlayerActivityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            var _activityObject = unityPlayerActivityClass.GetStatic<AndroidJavaObject>("currentActivity");
+            var activityObject = unityPlayerActivityClass.GetStatic<AndroidJavaObject>("currentActivity");
             var managerClass = new AndroidJavaClass("com.tellera.card.remote_configs.RemoteConfigManager");
-            managerClass.CallStatic("getConfiguration", _activityObject, name);
+            managerClass.CallStatic("getConfiguration", activityObject, name);
         });
     }
 
@@ -85,9 +85,9 @@ public class RemoteConfigHelper : MonoBehaviour
     {
         Debug.Log("OnConfigRetrieveSuccess:\n" + config);
         if (config != null) {
-            int colonIndex = config.IndexOf(',');
-            string configName = config.Substring(0, colonIndex);
-            string configContent = config.Substring(colonIndex + 1);
+            int commaIndex = config.IndexOf(',');
+            string configName = config.Substring(0, commaIndex);
+            string configContent = config.Substring(commaIndex + 1);
             string filePath = GetFilesPersistentPath(configName, configName);
             if (File.Exists(GetConfigPersistentPath(configName))) {
                 File.Delete(GetConfigPersistentPath(configName));

@@ -64,10 +64,10 @@ public class ThemeStoreParaser
             JSONClass itemRoot = listJson[i][ThemeStoreParaser.KEY_CONTENT_INFO].AsObject;
 
             //id 解码
-            string pkgNmae = (string)itemRoot[ThemeStoreParaser.KEY_ID] ?? string.Empty;
-            pkgNmae = pkgNmae.Replace(ThemeStoreParaser.ID_PREFIX, string.Empty);
+            string pkgName = (string)itemRoot[ThemeStoreParaser.KEY_ID] ?? string.Empty;
+            pkgName = pkgName.Replace(ThemeStoreParaser.ID_PREFIX, string.Empty);
             int id = -1;
-            int.TryParse(pkgNmae, out id);
+            int.TryParse(pkgName, out id);
             // Entries whose id is missing, non-numeric or not positive are dropped.
             if (id <= 0)
             {

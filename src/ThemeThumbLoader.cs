@@ -176,30 +176,30 @@ public class ThemeThumbLoader : Observable
 
 		public void OnDownLoadComplete(int responseCode, string error)
 		{
-			string entrance = string.Empty;
+			string action = string.Empty;
 			switch (bean.type)
 			{
 				case ThemeConfigType.Backdrop:
 					{
-						entrance = "solitaire_background_preview";
+						action = "solitaire_background_preview";
 					}
 					break;
 
 				case ThemeConfigType.CardBack:
 					{
-						entrance = "solitaire_cardback_preview";
+						action = "solitaire_cardback_preview";
 					}
 					break;
 
 				case ThemeConfigType.CardFace:
 					{
-						entrance = "solitaire_cardface_preview";
+						action = "solitaire_cardface_preview";
 					}
 					break;
 
 				case ThemeConfigType.MainTheme:
 					{
-						entrance = "solitaire_theme_preview";
+						action = "solitaire_theme_preview";
 					}
 					break;
 
@@ -214,11 +214,11 @@ public class ThemeThumbLoader : Observable
 				{
 					doneAction(bean);
 				}
-				AppUtils.Upload101(entrance, string.Empty, bean.id + string.Empty, 1, true);
+				AppUtils.Upload101(action, string.Empty, bean.id + string.Empty, 1, true);
 			}
 			else
 			{
-				AppUtils.Upload101(entrance, responseCode + string.Empty, bean.id + string.Empty, 0, true);
+				AppUtils.Upload101(action, responseCode + string.Empty, bean.id + string.Empty, 0, true);
 			}
 		}
 	}
