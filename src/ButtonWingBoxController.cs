@@ -8,6 +8,6 @@ public class ButtonWingBoxController : MonoBehaviour
 	public void OnMoveAcrossScreenEnd()
 	{
 		gameObject.SetActive(false);
-		AppUtils.Upload101WithEntrance("solitaire_flybox_show", string.Empty, string.Empty);
+		AppUtils.Upload101WithEntrance(StatCode.SHOW_WING_BOX, string.Empty, string.Empty);
 	}
 }

@@ -54,7 +54,7 @@ public class DialogAwardItemController : DialogController
         Notification.Publisher.Instance.Publish(Prefs.UNSEEN_BACKDROP_CHANGE, null);
 
         GameTheme.instance.ChangeConfig(ThemeConfigType.Backdrop, bean.id + string.Empty);
-        AppUtils.Upload101WithTab("solitaire_background_use", string.Empty, bean.tab);
+        AppUtils.Upload101WithTab(StatCode.BACKDROP_USE, string.Empty, bean.tab);
     }
 
     private void OnThumbnailCreated(Texture2D tex, bool needDestroy)

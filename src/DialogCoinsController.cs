@@ -35,7 +35,7 @@ public class DialogCoinsController : DialogController {
 	public void OnClickBigPack()
 	{
 		IapManager.Purchase(2);
-		AppUtils.Upload101("solitaire_pay_click", string.Empty, "2", 6, false);	
+		AppUtils.Upload101(StatCode.CLICK_PAY, string.Empty, "2", 6, false);	
 	}
 
 	/// <summary>
@@ -47,12 +47,12 @@ public class DialogCoinsController : DialogController {
 		{
 			IapManager.GetFree(3);
 			
-			AppUtils.Upload101WithEntrance("solitaire_point_show", string.Empty, "1");
+			AppUtils.Upload101WithEntrance(StatCode.POINT_SHOW, string.Empty, "1");
 		}
 		else
 		{
 			IapManager.Purchase(3);
-			AppUtils.Upload101("solitaire_pay_click", string.Empty, "2", 2, false);
+			AppUtils.Upload101(StatCode.CLICK_PAY, string.Empty, "2", 2, false);
 		}
 	}
 
@@ -62,7 +62,7 @@ public class DialogCoinsController : DialogController {
 	public void OnClickPackTwo()
 	{
 		IapManager.Purchase(4);
-		AppUtils.Upload101("solitaire_pay_click", string.Empty, "2", 3, false);
+		AppUtils.Upload101(StatCode.CLICK_PAY, string.Empty, "2", 3, false);
 	}
 
 	/// <summary>
@@ -71,7 +71,7 @@ public class DialogCoinsController : DialogController {
 	public void OnClickPackThree()
 	{
 		IapManager.Purchase(5);
-		AppUtils.Upload101("solitaire_pay_click", string.Empty, "2", 4, false);
+		AppUtils.Upload101(StatCode.CLICK_PAY, string.Empty, "2", 4, false);
 	}
 
 	/// <summary>
@@ -80,7 +80,7 @@ public class DialogCoinsController : DialogController {
 	public void OnClickPackFour()
 	{
 		IapManager.Purchase(1);
-		AppUtils.Upload101("solitaire_pay_click", string.Empty, "2", 5, false);
+		AppUtils.Upload101(StatCode.CLICK_PAY, string.Empty, "2", 5, false);
 	}
 
 	/// <summary>

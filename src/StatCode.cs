@@ -119,13 +119,13 @@ public class StatCode
     {
         switch (themeType) {
             case ThemeConfigType.MainTheme:
-                return 5;
+                return TAB_COINS_CHANGE_BUY_THEME;
             case ThemeConfigType.Backdrop:
-                return 4;
+                return TAB_COINS_CHANGE_BUY_BACKDROP;
             case ThemeConfigType.CardFace:
-                return 7;
+                return TAB_COINS_CHANGE_BUY_CARD_FACE;
             case ThemeConfigType.CardBack:
-                return 6;
+                return TAB_COINS_CHANGE_BUY_CARD_BACK;
         }
         return 0;
     }

@@ -181,25 +181,25 @@ public class ThemeThumbLoader : Observable
 			{
 				case ThemeConfigType.Backdrop:
 					{
-						action = "solitaire_background_preview";
+						action = StatCode.INNER_STORE_BACKDROP_GET_THUMB;
 					}
 					break;
 
 				case ThemeConfigType.CardBack:
 					{
-						action = "solitaire_cardback_preview";
+						action = StatCode.INNER_STORE_CARDBACK_GET_THUMB;
 					}
 					break;
 
 				case ThemeConfigType.CardFace:
 					{
-						action = "solitaire_cardface_preview";
+						action = StatCode.INNER_STORE_CARDFACE_GET_THUMB;
 					}
 					break;
 
 				case ThemeConfigType.MainTheme:
 					{
-						action = "solitaire_theme_preview";
+						action = StatCode.INNER_STORE_THEME_GET_THUMB;
 					}
 					break;
 
