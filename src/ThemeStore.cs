@@ -296,7 +296,7 @@ public class ThemeStore : MonoBehaviour
         // as a side effect.
         if (!GetResourceData(type).hasLoadNetData)
         {
-            Debug.Log("[ThemeStore] -> ReqeustRefresh-> type = " + type.ToString() + " sendHostMessage");
+            Debug.Log(TAG + "RequestRefresh-> type = " + type + " sendHostMessage");
             AppUtils.SendHostMessage(sendMsgType, 0, 0);
         }
     }
