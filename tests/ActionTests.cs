@@ -1,4 +1,4 @@
-// Jobs 1-4: the animation actions (src/ActionRun*.cs) running on the engine stand-in's frames.
+// The animation actions (src/ActionRun*.cs) running on the engine stand-in's frames.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

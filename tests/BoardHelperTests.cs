@@ -1,4 +1,4 @@
-// Jobs 11-16: hint, auto hint, auto collect, magic stick, celebrate, left-hand mode.
+// Hint, auto hint, auto collect, magic stick, celebrate, left-hand mode.
 using System;
 using System.Collections.Generic;
 using System.Linq;

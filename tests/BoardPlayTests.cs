@@ -1,4 +1,4 @@
-// Board play (jobs 5-10, 17, 18): the start as the example runs it, input as the event system gives it
+// Board play: the start as the example runs it, input as the event system gives it
 // (pointer down, drag, up on a card's or the stock base's CardDraggableListener), real deals found by
 // scanning deal numbers for the tableau tops a test needs.
 using System;

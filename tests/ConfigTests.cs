@@ -1,4 +1,4 @@
-// Job 19 (issue 5): the activity config from the cache or the host, the bundle's MD5 check and download, the
+// The activity config from the cache or the host, the bundle's MD5 check and download, the
 // ready event, the valid window, the prechecks, the prefab loads, the chest coin times and the path guard.
 using System;
 using System.Diagnostics;

@@ -1,4 +1,4 @@
-// Jobs 22-29: dialogs through DialogManager, About, award item, coins and billing, daily tile,
+// Dialogs through DialogManager, About, award item, coins and billing, daily tile,
 // bottom bar, wing box, statistics tabs.
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The cosmetics store (jobs 20 and 21): catalogs from the host, packs, sorting, unseen counts; thumbnails.
+// The cosmetics store: catalogs from the host, packs, sorting, unseen counts; thumbnails.
 using System;
 using System.Collections.Generic;
 using System.IO;
