@@ -4,7 +4,7 @@ using UnityEngine;
 public static class Mathfx
 {
 	/// <summary>
-	/// Eases in and out: the smooth step t*t*(3-2t) of t clamped to 0..1. Fits Interpolator<Vector3>.
+	/// Eases in and out: the smooth step t*t*(3-2t) of t clamped to 0..1. Fits Interpolator&lt;Vector3&gt;.
 	/// </summary>
 	public static Vector3 Hermite(Vector3 start, Vector3 end, float t)
 	{
